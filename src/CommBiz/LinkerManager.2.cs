@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Zalrilia.Diagnostics;
+using Zalrilia.Quote;
+using Zalrilia.Quote.Messages;
+using Zalrilia.Messages;
+using System.Windows.Forms;
+using Zalrilia.Apis.CommonControl;
+using Zalrilia.Apis.CommonControl.Quote;
+using Zalrilia.Apis.Communication;
+using Zalrilia.Apis.Data;
+
+namespace Zalrilia.Apis.CommBiz
+{
+    /// <summary>
+    /// 编码创建管理员,收发数据处理
+    /// </summary>
+    public static partial class LinkerManager
+    {
+        /// <summary>
+        /// 处理连接返回
+        /// </summary>
+        private static void netLinkers_NetMaintainMsg(object sender, NetEventsEventArgs e)
+        {
+            try
+            {
+                if (e.ServerInfo != null && e.ServerInfo.ServerType != ServerType.ProtectAlphaServer)
+                {
+                    ClientNetState code = (ClientNetState)e.Code;
+                    switch (code)
+                    {
+                        case ClientNetState.Enabled:
+                            SetLinkerStatus((int)e.ServerInfo.ServerType, "行情服务",
+                                e.ServerInfo.Address, e.ServerInfo.Port.ToString(), true);
+                            NetLinker netLinker1 = sender as NetLinker;
+                            if (netLinker1 == null || netLinker1.Id == 0)
+                                break;
+                            //发送请求 外盘汇率
+                            XmlDataTable xmlDataTable
+                                = new XmlDataTable(Guid.NewGuid().ToString());
+                            netLinker1.RequestQuoteData((short)4, xmlDataTable);
+                            if (LinkerManager.GetMainGoodsHandle != null)
+                            {
+                                QuoteGoods mainGoods = LinkerManager.GetMainGoodsHandle();
+                                if (mainGoods != null && netLinker1.Id
+                                    == LinkerManager.GetServerIndex(
+                                    mainGoods.ExchangeCode, mainGoods.Sort.ToString()))
+                                {
+                                    switch ((ServerType)netLinker1.Id)
+                                    {
+                                        case ServerType.QuoteServer1:
+                                        case ServerType.QuoteServer2:
+                                        case ServerType.QuoteServer3:
+                                        case ServerType.QuoteServer4:
+                                            QuoteChartManager.ChartClearCache();
+                                            break;
+                                    }
+                                }
+                            }
+                            if (netLinker1.Id == 999)
+                                LinkerManager.RequestExchangeDate(e.ServerInfo.ServerType);
+                            RemoveOutimeQuoteLinke((int)e.ServerInfo.ServerType);
+                            break;
+                        case ClientNetState.Disabled:
+                            NetLinker netLinker2 = sender as NetLinker;
+                            if (netLinker2 != null && netLinker2.Id != 0 && netLinker2.MaxLinkCount < netLinker2.TakeLinkCount && LinkerManager.AppLink != null && LinkerManager.AppLink.IsEnabled())
+                            {
+                                netLinker2.IsNeedReCreate = true;
+                                QuoteLinker quoteLinker1 = LinkerManager.netlinkerList[netLinker2.Id];
+                                quoteLinker1.IsNeedReCreate = true;
+                                LinkerManager.AddOutimeQuoteLinke((int)quoteLinker1.ServerType,
+                                    e.ServerInfo.Address);
+                            }
+                            LinkerManager.SetLinkerStatus((int)e.ServerInfo.ServerType,
+                                "行情服务", e.ServerInfo.Address, e.ServerInfo.Port.ToString(),
+                                false);
+                            break;
+                    }
+                }
+                LinkerManager.RaiseNetEvent(e);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        //加入超时连接
+        private static void AddOutimeQuoteLinke(int type, string address)
+        {
+            if (OutTimeQuoteLinker.ContainsKey(type))
+            {
+                OutTimeQuoteLinker[type] = address;
+            }
+            else
+            {
+                lock (OutTimeQuoteLinker)
+                {
+                    OutTimeQuoteLinker.Add(type, address);
+                }
+            }
+        }
+
+        //删除已连接服务器从超时列表中
+        private static void RemoveOutimeQuoteLinke(int type)
+        {
+            if (OutTimeQuoteLinker.ContainsKey(type))
+            {
+                OutTimeQuoteLinker.Remove(type);
+            }
+        }
+
+        /// <summary>
+        /// 通讯中断处理
+        /// </summary>
+        private static void NotifySendConnection()
+        {
+            if (LinkerManager.IsReSendedLogin)
+            {
+                return;
+            }
+            LinkerManager.IsReSendedLogin = true;
+            Collection<ServerInfo> serverList = ApplicationParamater.ServerList;
+            LinkerManager.ReSetAppLinkerServerlist(serverList);
+        }
+        /// <summary>
+        /// 处理行情返回
+        /// </summary>
+        private static void netLinkers_QuoteMsg(object sender, QuoteTickEventArgs e)
+        {
+            if (k != null)
+            {
+                ResponseTikQuoteEventArgs response = new ResponseTikQuoteEventArgs(ComboTikQuote(e.Quote));
+                if (response.TikQuote == null)
+                {
+                    return;
+                }
+                if (response.TikQuote.Time == DateTime.MinValue)
+                {
+                    return;
+                }
+                k(null, response);
+
+            }
+        }
+
+        private static TikQuote ComboTikQuote(QuoteTik quote)
+        {
+            string exchangeCode = quote.ExchangeCode.ToString();
+            string goodsCode = quote.GoodsCode.Replace(" ", "");
+            Goods goods = new Goods(exchangeCode, goodsCode);
+            TikQuote tikQuote = new TikQuote(goods);
+            tikQuote.Time = quote.AtTime;
+            if (tikQuote.Time == DateTime.MinValue) //数据行情时间为0(由NMS发的行情)
+            {
+                tikQuote.Time = ApplicationParamater.ServerTimeNow;//这里取一个时间 否则不显示行情
+            }
+            DateTime dt = ApplicationParamater.ServerTimeNow;
+            tikQuote.LocalTime = dt;
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.BuyPrice5, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.BuyPrice4, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.BuyPrice3, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.BuyPrice2, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.BuyPrice1, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyLot5, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyLot4, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyLot3, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyLot2, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyLot1, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.SellPrice1, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.SellPrice2, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.SellPrice3, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.SellPrice4, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.SellPrice5, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellLot1, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellLot2, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellLot3, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellLot4, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellLot5, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.LastPrice, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.LastLot, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.HighPrice, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.LowPrice, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.OpenPrice, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.ClosePrice, quote.Fields);
+            AddQuoteTikToDataLongType(tikQuote, QuoteTikPart.TotalLot, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.TotalValue, quote.Fields);
+            if (quote.Fields.ContainsKey(QuoteTikPart.ClosePanKou) && !string.IsNullOrEmpty(quote.Fields[QuoteTikPart.ClosePanKou].ToString()))
+                tikQuote.Add(QuoteTikPart.ClosePanKou, quote.Fields[QuoteTikPart.ClosePanKou].ToString());
+            if (quote.Fields.ContainsKey(QuoteTikPart.PreQuotation) && !string.IsNullOrEmpty(quote.Fields[QuoteTikPart.PreQuotation].ToString()))
+                tikQuote.Add(QuoteTikPart.PreQuotation, quote.Fields[QuoteTikPart.PreQuotation].ToString());
+            if (quote.Fields.ContainsKey(QuoteTikPart.ChangeSymbo) && !string.IsNullOrEmpty(quote.Fields[QuoteTikPart.ChangeSymbo].ToString()))
+                tikQuote.Add(QuoteTikPart.ChangeSymbo, quote.Fields[QuoteTikPart.ChangeSymbo].ToString());
+            if (quote.Fields.ContainsKey(QuoteTikPart.QuotationBigSmall) && !string.IsNullOrEmpty(quote.Fields[QuoteTikPart.QuotationBigSmall].ToString()))
+                tikQuote.Add(QuoteTikPart.QuotationBigSmall, quote.Fields[QuoteTikPart.QuotationBigSmall].ToString());
+            AddQuoteTikToDataLongType(tikQuote, QuoteTikPart.DeliveryDays, quote.Fields);
+            AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.HighestLimitValue, quote.Fields);
+            AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.IsStopTrade, quote.Fields);
+            if (goods.ExchangeCode == "81")
+            {
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyMyLot1, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyMyLot2, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyMyLot3, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyMyLot4, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.BuyMyLot5, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellMyLot1, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellMyLot2, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellMyLot3, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellMyLot4, quote.Fields);
+                AddQuoteTikToDataIntType(tikQuote, QuoteTikPart.SellMyLot5, quote.Fields);
+            }
+            return tikQuote;
+        }
+
+        /// <summary>
+        /// 整形和Long类型的数据增加到行情类中
+        /// </summary>
+        /// <param name="tik">行情类</param>
+        /// <param name="enumQP">推送映射xml节点项</param>
+        /// <param name="tikPart">推送协议</param>
+        private static void AddQuoteTikToDataLongType(TikQuote tik, QuoteTikPart enumQP, Dictionary<QuoteTikPart, object> tikPart)
+        {
+            if (!tikPart.ContainsKey(enumQP))
+                return;
+
+            //和数据库字段对应
+            if (!string.IsNullOrEmpty(tikPart[enumQP].ToString()))
+            {
+                long SendeData = 0;
+                long.TryParse(tikPart[enumQP].ToString(), out SendeData);
+                tik.Add(enumQP, SendeData);
+            }
+        }
+        /// <summary>
+        /// 整形数据增加到行情类中
+        /// </summary>
+        /// <param name="tik">行情类</param>
+        /// <param name="enumQP">推送映射xml节点项</param>
+        /// <param name="tikPart">推送协议</param>
+        private static void AddQuoteTikToDataIntType(TikQuote tik, QuoteTikPart enumQP, Dictionary<QuoteTikPart, object> tikPart)
+        {
+            if (!tikPart.ContainsKey(enumQP))
+                return;
+
+            //和数据库字段对应
+            if (!string.IsNullOrEmpty(tikPart[enumQP].ToString()) && tikPart[enumQP].ToString() != "N/A")
+            {
+                int SendeData = 0;
+                int.TryParse(tikPart[enumQP].ToString(), out SendeData);
+                tik.Add(enumQP, SendeData);
+            }
+        }
+
+        /// <summary>
+        /// 浮点类型的数据增加到行情类中
+        /// </summary>
+        /// <param name="tik">行情类</param>
+        /// <param name="enumQP">推送映射xml节点项</param>
+        /// <param name="tikPart">推送协议</param>
+        private static void AddQuoteTikToDataDecType(TikQuote tik, QuoteTikPart enumQP, Dictionary<QuoteTikPart, object> tikPart)
+        {
+            if (!tikPart.ContainsKey(enumQP))
+                return;
+
+            //和数据库字段对应
+            if (!string.IsNullOrEmpty(tikPart[enumQP].ToString()) && tikPart[enumQP].ToString() != "N/A")
+            {
+                decimal SendeData = new decimal();
+                decimal.TryParse(tikPart[enumQP].ToString(), out SendeData);
+                tik.Add(enumQP, SendeData);
+            }
+        }
+
+    }
+}
