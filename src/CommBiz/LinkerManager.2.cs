@@ -71,6 +71,7 @@ namespace Zalrilia.Apis.CommBiz
                                 quoteLinker1.IsNeedReCreate = true;
                                 LinkerManager.AddOutimeQuoteLinke((int)quoteLinker1.ServerType,
                                     e.ServerInfo.Address);
+                                NotifySendConnection();
                             }
                             LinkerManager.SetLinkerStatus((int)e.ServerInfo.ServerType,
                                 "行情服务", e.ServerInfo.Address, e.ServerInfo.Port.ToString(),
@@ -128,7 +129,7 @@ namespace Zalrilia.Apis.CommBiz
         /// </summary>
         private static void netLinkers_QuoteMsg(object sender, QuoteTickEventArgs e)
         {
-            if (k != null)
+            if (TikQuote != null)
             {
                 ResponseTikQuoteEventArgs response = new ResponseTikQuoteEventArgs(ComboTikQuote(e.Quote));
                 if (response.TikQuote == null)
@@ -139,7 +140,7 @@ namespace Zalrilia.Apis.CommBiz
                 {
                     return;
                 }
-                k(null, response);
+                TikQuote(null, response);
 
             }
         }

@@ -6,7 +6,6 @@ using Zalrilia.Apis.Data.CommResponse;
 using Zalrilia.Apis.CommBiz.DataModel;
 using Zalrilia.Apis.CommonControl;
 using Zalrilia.Apis.CommonControl.Quote;
-using Zalrilia.Apis.CommonControl.Reckon;
 using Zalrilia.Diagnostics;
 
 namespace Zalrilia.Apis.CommBiz
@@ -333,11 +332,11 @@ namespace Zalrilia.Apis.CommBiz
                         ExchangeChange change = new ExchangeChange(QuoteExCode, gType, tradeDate);
 
                         change.Mark = NightBegin + "," + NightEnd + "," + DayBegin + "," + DayEnd + "," + DayStart + "," + NightStart;
-                        if (h != null)
+                        if (GoodsGroupHistoryConfigAccept != null)
                         {
                             GoodsGroupConfig config = new GoodsGroupConfig(QuoteExCode, (GoodsType)gType);
                             config.HistoryMark = change.Mark;
-                            h(null, new GoodsGroupConfigEventArgs(config));
+                            GoodsGroupHistoryConfigAccept(null, new GoodsGroupConfigEventArgs(config));
                         }
 
                         lock (GroupConfigManager.SyncRoot)
@@ -358,9 +357,9 @@ namespace Zalrilia.Apis.CommBiz
                     break;
             }
 
-            if (l != null)
+            if (HisResponse != null)
             {
-                l(null, new ResponseEventArgs((ServerType)netLinker.Id, (int)cMsgType, e.Data));
+                HisResponse(null, new ResponseEventArgs((ServerType)netLinker.Id, (int)cMsgType, e.Data));
             }
         }
 
@@ -417,9 +416,9 @@ namespace Zalrilia.Apis.CommBiz
                                     goods.Time = dt;
                                 }
 
-                                if (n != null)
+                                if (QuoteControl2 != null)
                                 {
-                                    n(null, new QuoteControlMessageEventArgs(goods, (QuoteControlMessage)goodsInfo.HqTradeStatus));
+                                    QuoteControl2(null, new QuoteControlMessageEventArgs(goods, (QuoteControlMessage)goodsInfo.HqTradeStatus));
                                 }
                             }
                         }
@@ -497,9 +496,9 @@ namespace Zalrilia.Apis.CommBiz
                                     goods.QuoteClear();
                                 }
 
-                                if (m != null)
+                                if (QuoteControl != null)
                                 {
-                                    m(null, new QuoteControlMessageEventArgs(goods, message));
+                                    QuoteControl(null, new QuoteControlMessageEventArgs(goods, message));
                                 }
                             }
                         }
@@ -547,9 +546,9 @@ namespace Zalrilia.Apis.CommBiz
         private static void UpdateGroupConfigByExchangeDate(GoodsGroupConfig config, DateTime date)
         {
             config.TradeDate = date;
-            if (g != null)
+            if (GoodsGroupConfigUp != null)
             {
-                g(null, new GoodsGroupConfigEventArgs(config));
+                GoodsGroupConfigUp(null, new GoodsGroupConfigEventArgs(config));
             }
         }
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Zalrilia.Apis.Communication;
 using Zalrilia.Apis.Data;
 using System.Collections.ObjectModel;
-using Zalrilia.Diagnostics.AddinConsole;
+using static Zalrilia.Diagnostics.AddinConsole;
 using System.Threading;
 using Zalrilia.Messages;
 using Zalrilia.Apis.CommonControl;
@@ -582,6 +582,14 @@ namespace Zalrilia.Apis.CommBiz
         private static string m_HQCheckCode;
 
         private static bool IsReSendedLogin = false;
+
+        public static AppLinker AppLink;
+        private static AppLinker TempAppLink;
+        private static Dictionary<int, QuoteLinker> netlinkerList = new Dictionary<int, QuoteLinker>();
+        public static Dictionary<int, LinkerStatus> linkerStatus = new Dictionary<int, LinkerStatus>();
+        private static Dictionary<int, string> OutTimeQuoteLinker = new Dictionary<int, string>();
+
+        public delegate QuoteGoods MainGoodsHandleDelegate();
         #endregion
 
 

@@ -5,7 +5,6 @@ using System.Text;
 using System.Data;
 
 using Zalrilia.Messages;
-using Zalrilia.Messages.Market;
 
 using Zalrilia.Apis.Data;
 using Zalrilia.Apis.Data.CommResponse;
@@ -16,12 +15,12 @@ namespace Zalrilia.Apis.CommBiz
 {
     public static partial class LinkerManager
     {
-        public static void AppLinkers_Response(object sender, ResponseEventArgs e)
+        public static void AppLinkers_Response(object sender, Communication.ResponseEventArgs e)
         {
             try
             {
                 LinkerManager.SetLinkerStatus(LinkerManager.AppLink.Netlinker.Id, "应用服务", LinkerManager.AppLink.Netlinker.ConnectedEndPoint.Address.ToString(), "" + LinkerManager.AppLink.Netlinker.ConnectedEndPoint.Port, true);
-                if (i == null)
+                if (Response == null)
                     return;
                 switch ((AppFunction)e.FunctionCode)
                 {
@@ -113,7 +112,7 @@ namespace Zalrilia.Apis.CommBiz
             }
         }
 
-        private static void ResponseNoticeData(ResponseEventArgs e)
+        private static void ResponseNoticeData(Communication.ResponseEventArgs e)
         {
             string sXmlContent  = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xset     = MessageDataResolver.ToXmlDataSet(sXmlContent);
@@ -139,11 +138,11 @@ namespace Zalrilia.Apis.CommBiz
 
                 listNotice.Add(notice);
             }
-            if (i != null)
-                i(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, listNotice));
+            if (Response != null)
+                Response(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, listNotice));
         }
 
-        private static void ResponseWarrantData(ResponseEventArgs e)
+        private static void ResponseWarrantData(Communication.ResponseEventArgs e)
         {
             string xmlContent   = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xSet     = MessageDataResolver.ToXmlDataSet(xmlContent);
@@ -256,12 +255,12 @@ namespace Zalrilia.Apis.CommBiz
                     warrantData.MaturityDays    = (int)mlValue;
                 }
 
-                if (i != null)
-                    i(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, warrantData));
+                if (Response != null)
+                    Response(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, warrantData));
             }
         }
 
-        private static void ResponseAdditionalQuoteData(ResponseEventArgs e)
+        private static void ResponseAdditionalQuoteData(Communication.ResponseEventArgs e)
         {
             string sXmlContent              = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xSet                 = MessageDataResolver.ToXmlDataSet(sXmlContent);
@@ -306,12 +305,12 @@ namespace Zalrilia.Apis.CommBiz
                     infoData.MarketValue    = mlRecords;
                 }
 
-                if (i != null)
-                    i(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, infoData));
+                if (Response != null)
+                    Response(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, infoData));
             }
         }
 
-        private static void ResponseFactorContent(ResponseEventArgs e)
+        private static void ResponseFactorContent(Communication.ResponseEventArgs e)
         {
             string sXmlContent  = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xSet     = MessageDataResolver.ToXmlDataSet(sXmlContent);
@@ -344,7 +343,7 @@ namespace Zalrilia.Apis.CommBiz
                         contentList.Rows.Add(new Object[] { ID, StockCode, Data, Date });
                     }
                 }
-                i(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, contentList));
+                Response(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, contentList));
             }
             catch (System.Exception ex)
             {
@@ -352,7 +351,7 @@ namespace Zalrilia.Apis.CommBiz
             }
         }
 
-        private static void ResponseFactorOption(ResponseEventArgs e)
+        private static void ResponseFactorOption(Communication.ResponseEventArgs e)
         {
             string sXmlContent  = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xSet     = MessageDataResolver.ToXmlDataSet(sXmlContent);
@@ -384,7 +383,7 @@ namespace Zalrilia.Apis.CommBiz
                         rowNode.AppendChild(Columns);
                     }
                 }
-                i(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, xmlDoc));
+                Response(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, xmlDoc));
             }
             catch (System.Exception ex)
             {
@@ -403,7 +402,7 @@ namespace Zalrilia.Apis.CommBiz
             return System.Text.Encoding.Unicode.GetString(outBytes);
         }
 
-        private static void ResponseDistllContent(ResponseEventArgs e)
+        private static void ResponseDistllContent(Communication.ResponseEventArgs e)
         {
             string sXmlContent          = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xSet             = MessageDataResolver.ToXmlDataSet(sXmlContent);
@@ -436,10 +435,10 @@ namespace Zalrilia.Apis.CommBiz
                 if (findRow == null)
                     infoDataTable.Rows.Add(new Object[] { PID, StockCode, Value });
             }
-            i(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, infoDataTable));
+            Response(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, infoDataTable));
         }
 
-        private static void ResponseMineReright(ResponseEventArgs e)
+        private static void ResponseMineReright(Communication.ResponseEventArgs e)
         {
             string sXmlContent              = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xSet                 = MessageDataResolver.ToXmlDataSet(sXmlContent);
@@ -496,7 +495,7 @@ namespace Zalrilia.Apis.CommBiz
             }
             CommonControl.Quote.QuoteChartManager.ChartRefresh();
         }
-        private static void ResponseMine(ResponseEventArgs e)
+        private static void ResponseMine(Communication.ResponseEventArgs e)
         {
             string sXmlContent                      = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xSet = MessageDataResolver.ToXmlDataSet(sXmlContent);
@@ -542,7 +541,7 @@ namespace Zalrilia.Apis.CommBiz
 
             CommonControl.Quote.QuoteChartManager.ChartRefresh();
         }
-        private static void ResponseRollingNews(ResponseEventArgs e)
+        private static void ResponseRollingNews(Communication.ResponseEventArgs e)
         {
             string sXmlContent                      = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet xSet                         = MessageDataResolver.ToXmlDataSet(sXmlContent);
@@ -552,7 +551,7 @@ namespace Zalrilia.Apis.CommBiz
 
             NewsResponseData newsData               = UnpackRollingNews(xSet);
             if (newsData != null)
-                LinkerManager.i(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, newsData));
+                LinkerManager.Response(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, newsData));
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Zalrilia.Diagnostics;
-using Zalrilia.Diagnostics.AddinConsole;
+using static Zalrilia.Diagnostics.AddinConsole;
 using Zalrilia.Messages;
 
 namespace Zalrilia.Apis.CommBiz

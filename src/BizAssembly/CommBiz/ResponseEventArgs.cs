@@ -1,6 +1,6 @@
 using System;
 using Zalrilia.Apis.Data;
-using Zalrilia.Diagnostics.AddinConsole;
+using static Zalrilia.Diagnostics.AddinConsole;
 namespace Zalrilia.Apis.CommBiz
 {
     /// <summary>

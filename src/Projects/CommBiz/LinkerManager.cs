@@ -6,7 +6,6 @@ using Zalrilia.Apis.Communication;
 using MessageData = Zalrilia.Messages;
 using cons = Zalrilia.Diagnostics.AddinConsole;
 using recmsg = Zalrilia.Apis.Data.CommResponse;
-using Zalrilia.Apis.Configuration;
 using Zalrilia.Apis.CommonControl;
 using Zalrilia.Apis;
 
@@ -104,7 +103,7 @@ namespace Zalrilia.Apis.CommBiz
         /// <summary>
         /// 返回行情新闻
         /// </summary>
-        private static void ResponseNews(ResponseEventArgs e)
+        private static void ResponseNews(Communication.ResponseEventArgs e)
         {
             string message = MessageData.MessageDataResolver.FromDatagram(e.Datagram);
             MessageData.XmlDataSet pRs = MessageData.MessageDataResolver.ToXmlDataSet(message);
@@ -113,7 +112,7 @@ namespace Zalrilia.Apis.CommBiz
             DABase.QuoteNews item = UnpackNews(pRs);
             if (null != item)
             {
-                i(null, new ResponseEventArgs(DABase.ServerType.Quote, e.FunctionCode, item));
+                Response(null, new ResponseEventArgs(DABase.ServerType.Quote, e.FunctionCode, item));
             }
         }
 
@@ -188,7 +187,7 @@ namespace Zalrilia.Apis.CommBiz
         /// <summary>
         /// 解析普通缓存请求
         /// </summary>
-        private static void ResponseCache(ResponseEventArgs e)
+        private static void ResponseCache(Communication.ResponseEventArgs e)
         {
             string message = MessageData.MessageDataResolver.FromDatagram(e.Datagram);
             MessageData.XmlDataSet rs = MessageData.MessageDataResolver.ToXmlDataSet(message);
@@ -213,7 +212,7 @@ namespace Zalrilia.Apis.CommBiz
                 }
             }
 
-            i(null, new ResponseEventArgs(DABase.ServerType.Quote, e.FunctionCode, responseItem));
+            Response(null, new ResponseEventArgs(DABase.ServerType.Quote, e.FunctionCode, responseItem));
         }
 
 
@@ -238,7 +237,7 @@ namespace Zalrilia.Apis.CommBiz
         /// <summary>
         /// 解析重连行情服务器应答
         /// </summary>
-        private static void ResponseRepeat(ResponseEventArgs e)
+        private static void ResponseRepeat(Communication.ResponseEventArgs e)
         {
             string message = MessageData.MessageDataResolver.FromDatagram(e.Datagram);
             MessageData.XmlDataSet rs = MessageData.MessageDataResolver.ToXmlDataSet(message);
@@ -351,6 +350,7 @@ namespace Zalrilia.Apis.CommBiz
                             netlinkerList[kvpTypeServer.Key].NetLinker.Quote -= netLinkers_QuoteMsg;
                             netlinkerList[kvpTypeServer.Key].NetLinker.HistoryQuoteReceive -= netLinkers_HisQuoteMsg;
                             netlinkerList[kvpTypeServer.Key].NetLinker.QuoteControl -= netLinkers_QuoteCtrlMsg;
+                            netlinkerList[kvpTypeServer.Key].NetLinker.QuoteControl2 -= NetLinker_QuoteControl2;
                             netlinkerList[kvpTypeServer.Key].NetLinker.Response -= QuoteLink_Response;
                             netlinkerList[kvpTypeServer.Key].Close();
 
@@ -373,6 +373,7 @@ namespace Zalrilia.Apis.CommBiz
                                 linker.NetLinker.Quote += netLinkers_QuoteMsg;
                                 linker.NetLinker.HistoryQuoteReceive += netLinkers_HisQuoteMsg;
                                 linker.NetLinker.QuoteControl += netLinkers_QuoteCtrlMsg;
+                                linker.NetLinker.QuoteControl2 += NetLinker_QuoteControl2;
                                 linker.NetLinker.Response += QuoteLink_Response;
 
                                 // 启动连接

@@ -9,12 +9,13 @@ using Zalrilia.Apis.Data;
 using Zalrilia.Apis.Users;
 using Zalrilia.Diagnostics;
 using Zalrilia.Messages;
+using CommResponse = Zalrilia.Apis.Data.CommResponse;
 
 namespace Zalrilia.Apis.CommBiz
 {
     public static partial class LinkerManager
 	{
-		private static void QuoteLink_Response(object sender, ResponseEventArgs e)
+		private static void QuoteLink_Response(object sender, Communication.ResponseEventArgs e)
 		{
 			try
 			{
@@ -48,9 +49,9 @@ namespace Zalrilia.Apis.CommBiz
 								{
 									item.Rows.Remove(item3);
 								}
-								if (f != null && array.Length > 0)
+								if (DelCacheGoodsByExchange != null && array.Length > 0)
 								{
-									f(QuoteCategoryManager.NominalExchangeCode, null);
+									DelCacheGoodsByExchange(QuoteCategoryManager.NominalExchangeCode, null);
 								}
 							}
 							int num = 0;

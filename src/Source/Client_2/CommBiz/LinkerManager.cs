@@ -4,12 +4,12 @@ using System.Collections.ObjectModel;
 using System.Net;
 using Zalrilia.Apis.Communication;
 using Zalrilia.Apis.CommonControl;
-using Zalrilia.Apis.CommonControl.Dialogs;
 using Zalrilia.Apis.Data;
 using Zalrilia.Apis.Users;
 using Zalrilia.Messages;
 using Timer = System.Timers.Timer;
 using Zalrilia.Diagnostics;
+using CommResponse = Zalrilia.Apis.Data.CommResponse;
 
 
 
@@ -17,7 +17,7 @@ namespace Zalrilia.Apis.CommBiz
 {
     public static partial class LinkerManager
     {
-        private static void ResponseLogOn(ResponseEventArgs e)
+        private static void ResponseLogOn(Communication.ResponseEventArgs e)
         {
             string sContent = MessageDataResolver.FromDatagram(e.Datagram);
             ParamaterDictionary Content = MessageDataResolver.ToParamaterDictionary(sContent);
@@ -71,7 +71,7 @@ namespace Zalrilia.Apis.CommBiz
                 ResponseData = new CommResponse.LogOnResponseData(eState, maxVersion, eResponseUpdateMode);
 
                 ResponseEventArgs ev = new ResponseEventArgs(ServerType.Application, e.FunctionCode, ResponseData);
-                i(null, ev);
+                Response(null, ev);
                 return;
             }
             string sUserType = "";
@@ -361,7 +361,7 @@ namespace Zalrilia.Apis.CommBiz
 
                 if (eResponseUpdateMode == UpdateMode.Suggest)
                 {
-                    i(null, new ResponseEventArgs(ServerType.Application, e.FunctionCode, ResponseData));
+                    Response(null, new ResponseEventArgs(ServerType.Application, e.FunctionCode, ResponseData));
                     if (ResponseData.Update)
                     {
                         ForceUpdate = true;
@@ -493,9 +493,9 @@ namespace Zalrilia.Apis.CommBiz
                 ResponseData.MaturityDate = dtMaturity;
                 ResponseEventArgs ea = new ResponseEventArgs(ServerType.Application, e.FunctionCode, ResponseData);
 
-                if (i != null)
+                if (Response != null)
                 {
-                    i(null, ea);
+                    Response(null, ea);
                 }
             }
             else {
@@ -504,7 +504,7 @@ namespace Zalrilia.Apis.CommBiz
                 ResponseEventArgs ea = new ResponseEventArgs(ServerType.Application, e.FunctionCode, ResponseData);
                 
 
-                i(null, ea);
+                Response(null, ea);
                 if (AppLink != null)
                 {
                     AppLink.Close();
@@ -546,7 +546,7 @@ namespace Zalrilia.Apis.CommBiz
         }
 
 
-        private static void ResponseMoifyPassword(ResponseEventArgs e)
+        private static void ResponseMoifyPassword(Communication.ResponseEventArgs e)
         {
             string strContent = MessageDataResolver.FromDatagram(e.Datagram);
             XmlDataSet Content = MessageDataResolver.ToXmlDataSet(strContent);
@@ -566,7 +566,7 @@ namespace Zalrilia.Apis.CommBiz
             {
                 AppLink.SetNewPassWord();
                 ResponseEventArgs ea = new ResponseEventArgs(ServerType.Application, e.FunctionCode, ModifyPasswordState.Success);
-                i(null, ea);
+                Response(null, ea);
 
                 
 
@@ -574,12 +574,12 @@ namespace Zalrilia.Apis.CommBiz
             else if (RetCode == "2")
             {
                 ResponseEventArgs ea = new ResponseEventArgs(ServerType.Application, e.FunctionCode, ModifyPasswordState.NotAllowed);
-                i(null, ea);
+                Response(null, ea);
             }
             else
             {
                 ResponseEventArgs ea = new ResponseEventArgs(ServerType.Application, e.FunctionCode, ModifyPasswordState.Failure);
-                i(null, ea);
+                Response(null, ea);
             }
         }
 
@@ -605,9 +605,9 @@ namespace Zalrilia.Apis.CommBiz
 
         private static void RaiseNetEvent(NetEventsEventArgs e)
         {
-            if (j != null)
+            if (NetEvents != null)
             {
-                j(null, new ClientNetEventArgs(e.ServerInfo, (ClientNetState)e.Code));
+                NetEvents(null, new ClientNetEventArgs(e.ServerInfo, (ClientNetState)e.Code));
             }
         }
 

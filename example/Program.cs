@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Text;
+using Zalrilia.Apis.CommBiz;
+using Zalrilia.Apis.CommBiz.DataModel;
+using Zalrilia.Apis.Data;
+using Zalrilia.Apis.Data.CommResponse;
+using Zalrilia.Quote;
+
+namespace Zalrilia.Example
+{
+    /// <summary>
+    /// 示例：像客户端窗口那样登录、建立行情连接、订阅行情，并打印LinkerManager的每个事件
+    /// 用法：address appPort user password [exchange:code ...]
+    /// </summary>
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            if (args.Length < 4)
+            {
+                Console.WriteLine("usage: <address> <application port> <user> <password> [exchange:code ...]");
+                return 2;
+            }
+            Console.OutputEncoding = Encoding.UTF8;
+
+            LinkerManager.NetEvents += (s, e) => Print("NetEvents", e.ServerInfo.Name + " " + (int)e.ServerInfo.ServerType + " " + e.ServerInfo.Address + ":" + e.ServerInfo.Port + " " + e.ClientNetState);
+            LinkerManager.Response += (s, e) => Print("Response", e.ServerType + " " + e.FunCode + " " + Describe(e.Data));
+            LinkerManager.TikQuote += (s, e) => Print("TikQuote", e.TikQuote.Goods + " " + e.TikQuote.Time + " last " + e.TikQuote[QuoteTikPart.LastPrice] + " lot " + e.TikQuote[QuoteTikPart.LastLot] + " total " + e.TikQuote[QuoteTikPart.TotalLot]);
+            LinkerManager.HisResponse += (s, e) => Print("HisResponse", e.ServerType + " '" + (char)e.FunCode + "' " + ((byte[])e.Data).Length + " bytes");
+            LinkerManager.GoodsGroupConfigUp += (s, e) => Print("GoodsGroupConfigUp", e.Config.Id + " trade date " + e.Config.TradeDate.ToString("yyyy-MM-dd") + " " + e.Config.Mark);
+            LinkerManager.GoodsGroupHistoryConfigAccept += (s, e) => Print("GoodsGroupHistoryConfigAccept", e.Config.Id + " " + e.Config.HistoryMark);
+            LinkerManager.QuoteControl += (s, e) => Print("QuoteControl", e.Goods.Id + " " + e.Message);
+            LinkerManager.QuoteControl2 += (s, e) => Print("QuoteControl2", e.Goods.Id + " " + e.Message + " settle " + e.Goods.Settle);
+
+            LinkerManager.InitAppLinker(new Collection<ServerInfo> { new ServerInfo(ServerType.Application, args[0], short.Parse(args[1]), ServerLevel.MasterServer) });
+            LinkerManager.Login(args[2], args[3], "2.1.0");
+            Console.WriteLine("logging on; Enter closes all links");
+
+            List<QuoteGoods> goods = new List<QuoteGoods>();
+            for (int i = 4; i < args.Length; i++)
+            {
+                string[] parts = args[i].Split(':');
+                goods.Add(new QuoteGoods(parts[0], parts[1]));
+            }
+            LinkerManager.Response += (s, e) =>
+            {
+                LogOnResponseData logOn = e.Data as LogOnResponseData;
+                if (logOn == null || logOn.State != LogOnState.Success || logOn.UpdateMode != UpdateMode.None)
+                {
+                    return;
+                }
+                LinkerManager.CreateQuoteLinker();
+                System.Threading.Thread.Sleep(500);
+                LinkerManager.RequestExchangeDate();
+                if (goods.Count > 0)
+                {
+                    LinkerManager.RequestNotifyQuote(goods);
+                }
+            };
+
+            Console.ReadLine();
+            if (LinkerManager.AppLink != null)
+            {
+                LinkerManager.CloseAllLinker();
+            }
+            Console.WriteLine("all links closed");
+            return 0;
+        }
+
+        private static string Describe(object data)
+        {
+            LogOnResponseData logOn = data as LogOnResponseData;
+            if (logOn != null)
+            {
+                return "log-on " + logOn.State + " max version " + logOn.MaxVersion + " update " + logOn.UpdateMode;
+            }
+            CacheResponseData cache = data as CacheResponseData;
+            if (cache != null)
+            {
+                return "list of " + cache.DataCollection.Count + " rows, MDATE " + cache.MDate;
+            }
+            return Convert.ToString(data);
+        }
+
+        private static void Print(string name, string text)
+        {
+            lock (typeof(Program))
+            {
+                Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff") + " " + name + ": " + text);
+            }
+        }
+    }
+}
