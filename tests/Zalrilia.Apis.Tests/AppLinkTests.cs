@@ -48,6 +48,11 @@ namespace Zalrilia.Apis.Tests
             using (StandInEnv env = new StandInEnv())
             {
                 Assert.NotEqual(LogOnState.Success, env.LogOn(StandInEnv.User, "wrong").State);
+                // the link is closed right after the answer is raised
+                for (int wait = 0; wait < 50 && LinkerManager.AppLink != null; wait++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
                 Assert.Null(LinkerManager.AppLink);
 
                 Assert.Equal(LogOnState.VersionNotAllowed, env.LogOn(StandInEnv.User, StandInEnv.Password, "1.0.0").State);
