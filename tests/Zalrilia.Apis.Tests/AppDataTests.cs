@@ -87,16 +87,12 @@ namespace Zalrilia.Apis.Tests
                 {
                     env.LogOn();
                     LinkerManager.RequestMine(new ReqViewHisArgs { ExchangeCode = "81", WareCode = "00700", StartTime = "20260101", EndTime = "20261231" });
-                    for (int wait = 0; wait < 100 && refreshed < 3; wait++)
-                    {
-                        System.Threading.Thread.Sleep(100);
-                    }
+                    StandInEnv.WaitUntil(() => refreshed == 3);
                 }
                 finally
                 {
                     QuoteChartManager.RefreshChart -= count;
                 }
-                Assert.Equal(3, refreshed);
                 Assert.Equal(3, QuoteChartManager.GetMineInfo("81", "00700").Count);
                 Assert.Equal(2, QuoteChartManager.GetFQInfo("81", "00700").Count);
             }

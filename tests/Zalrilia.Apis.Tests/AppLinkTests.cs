@@ -33,7 +33,7 @@ namespace Zalrilia.Apis.Tests
                 Assert.StartsWith("81_0_1_", PremissionHelper.QuotePremission);
                 Assert.NotEmpty(ApplicationParamater.ServerList);
                 Assert.All(ApplicationParamater.ServerList, s => Assert.Equal(ServerType.Application, s.ServerType));
-                Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerList.xml")));
+                StandInEnv.WaitUntil(() => File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerList.xml")));
                 Assert.Equal(ServerType.ChangePassword, UserManager.PasswordServer.ServerType);
                 Assert.True(Math.Abs((ApplicationParamater.ServerTimeNow - DateTime.Now).TotalMinutes) < 1);
                 env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.Application && e.ClientNetState == ClientNetState.Enabled);
@@ -49,11 +49,7 @@ namespace Zalrilia.Apis.Tests
             {
                 Assert.NotEqual(LogOnState.Success, env.LogOn(StandInEnv.User, "wrong").State);
                 // the link is closed right after the answer is raised
-                for (int wait = 0; wait < 50 && LinkerManager.AppLink != null; wait++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                }
-                Assert.Null(LinkerManager.AppLink);
+                StandInEnv.WaitUntil(() => LinkerManager.AppLink == null);
 
                 Assert.Equal(LogOnState.VersionNotAllowed, env.LogOn(StandInEnv.User, StandInEnv.Password, "1.0.0").State);
                 Assert.False(NetLinker.ApplicotionLogOn);
@@ -161,11 +157,7 @@ namespace Zalrilia.Apis.Tests
                 env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.Application && e.ClientNetState == ClientNetState.Enabled, 2);
                 env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.QuoteServer1 && e.ClientNetState == ClientNetState.Enabled, 2);
                 // the log-on sent again goes to ResponseRepeat: a new check code, and no second log-on answer
-                for (int wait = 0; wait < 100 && (string)checkCode.GetValue(null) == firstCode; wait++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                }
-                Assert.NotEqual(firstCode, (string)checkCode.GetValue(null));
+                StandInEnv.WaitUntil(() => (string)checkCode.GetValue(null) != firstCode);
                 Assert.Single(env.All<CommBizResponse>(e => e.Data is LogOnResponseData));
 
                 LinkerManager.CloseAllLinker();

@@ -132,6 +132,18 @@ namespace Zalrilia.Apis.Tests
             return (T)WaitFor<CommBiz.ResponseEventArgs>(e => e.FunCode == (int)code && e.Data is T, count).Data;
         }
 
+        /// <summary>
+        /// Waits for what a handler does after raising its event.
+        /// </summary>
+        public static void WaitUntil(Func<bool> done)
+        {
+            for (int wait = 0; wait < 100 && !done(); wait++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(done());
+        }
+
         public bool Seen(string sender)
         {
             lock (m_events)
