@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Text;
 using Zalrilia.Apis.CommBiz;
 using Zalrilia.Apis.CommBiz.DataModel;
+using Zalrilia.Apis.CommonControl;
 using Zalrilia.Apis.Data;
 using Zalrilia.Apis.Data.CommResponse;
 using Zalrilia.Quote;
@@ -23,7 +24,7 @@ namespace Zalrilia.Example
                 Console.WriteLine("usage: <address> <application port> <user> <password> [exchange:code ...]");
                 return 2;
             }
-            Console.OutputEncoding = Encoding.UTF8;
+            Console.OutputEncoding = new UTF8Encoding(false);
 
             LinkerManager.NetEvents += (s, e) => Print("NetEvents", e.ServerInfo.Name + " " + (int)e.ServerInfo.ServerType + " " + e.ServerInfo.Address + ":" + e.ServerInfo.Port + " " + e.ClientNetState);
             LinkerManager.Response += (s, e) => Print("Response", e.ServerType + " " + e.FunCode + " " + Describe(e.Data));
@@ -44,6 +45,8 @@ namespace Zalrilia.Example
                 string[] parts = args[i].Split(':');
                 goods.Add(new QuoteGoods(parts[0], parts[1]));
             }
+            // 行情窗口上显示的商品，控制信号作用于它们
+            QuoteCategoryManager.VisibleGoods = goods;
             LinkerManager.Response += (s, e) =>
             {
                 LogOnResponseData logOn = e.Data as LogOnResponseData;

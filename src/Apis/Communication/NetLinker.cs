@@ -174,6 +174,7 @@ namespace Zalrilia.Apis.Communication
         public void Close()
         {
             m_closed = true;
+            m_enabled = false;
             Drop();
         }
 
