@@ -80,36 +80,48 @@ namespace Zalrilia.StandIn
         /// </summary>
         public void Start()
         {
-            TcpListener app, quote;
+            TcpListener app = null, quote = null;
             lock (m_sync)
             {
-                if (m_appListener != null)
+                if (m_appListener == null)
                 {
-                    return;
+                    m_appListener = app = Listen(ref m_appPort, m_quotePort);
                 }
-                m_appListener = app = Listen(ref m_appPort, 0);
-                m_quoteListener = quote = Listen(ref m_quotePort, m_appPort);
+                if (m_quoteListener == null)
+                {
+                    m_quoteListener = quote = Listen(ref m_quotePort, m_appPort);
+                }
             }
-            Background(() => AcceptLoop(app, false));
-            Background(() => AcceptLoop(quote, true));
+            if (app != null)
+            {
+                Background(() => AcceptLoop(app, false));
+            }
+            if (quote != null)
+            {
+                Background(() => AcceptLoop(quote, true));
+            }
         }
 
         /// <summary>
-        /// Stops listening and closes every connection; the state is kept.
+        /// Stops listening and closes the connections, of the quote port only when asked; the state is kept.
         /// </summary>
-        public void Stop()
+        public void Stop(bool quoteOnly = false)
         {
             List<Connection> open;
             lock (m_sync)
             {
-                if (m_appListener != null)
+                if (m_appListener != null && !quoteOnly)
                 {
                     m_appListener.Stop();
-                    m_quoteListener.Stop();
-                    m_appListener = m_quoteListener = null;
+                    m_appListener = null;
                 }
-                open = new List<Connection>(m_connections);
-                m_connections.Clear();
+                if (m_quoteListener != null)
+                {
+                    m_quoteListener.Stop();
+                    m_quoteListener = null;
+                }
+                open = m_connections.FindAll(c => c.IsQuote || !quoteOnly);
+                m_connections.RemoveAll(c => c.IsQuote || !quoteOnly);
             }
             foreach (Connection c in open)
             {

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Reflection;
 using Xunit;
 using Zalrilia.Apis.CommBiz;
+using Zalrilia.Apis.CommBiz.DataModel;
 using Zalrilia.Apis.CommonControl;
 using Zalrilia.Apis.Communication;
 using Zalrilia.Apis.Data;
@@ -117,14 +119,9 @@ namespace Zalrilia.Apis.Tests
             {
                 int speed;
                 Assert.True(int.TryParse(LinkerManager.TestServerSpeed("127.0.0.1", (short)env.Server.AppPort, null), out speed));
-                System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-                listener.Start();
-                short closedPort = (short)((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                Assert.Equal("> 6000", LinkerManager.TestServerSpeed("127.0.0.1", closedPort, null));
 
                 env.LogOn();
-                Assert.Contains("ms", LinkerManager.TestProxySpeed(null));
+                Assert.Contains("应用服务延时:", LinkerManager.TestProxySpeed(null));
 
                 AppTestLinker tester = new AppTestLinker(env.AppServer);
                 string address = null;
@@ -136,6 +133,9 @@ namespace Zalrilia.Apis.Tests
                 tester.Dispose();
                 Assert.Equal("127.0.0.1:" + env.Server.AppPort, address);
                 Assert.Equal(LinkerUseStatus.Smooth, status);
+
+                env.Server.Stop();
+                Assert.Equal("> 6000", LinkerManager.TestServerSpeed("127.0.0.1", (short)env.Server.AppPort, null));
             }
         }
 
@@ -163,6 +163,51 @@ namespace Zalrilia.Apis.Tests
                 LinkerManager.CloseAllLinker();
                 Assert.False(LinkerManager.AppLink.IsEnabled());
                 Assert.False(LinkerManager.BreakRetry);
+            }
+        }
+
+        [Fact]
+        public void QuoteLinkOutOfAttemptsIsCreatedAgainAfterReLogOn()
+        {
+            using (StandInEnv env = new StandInEnv())
+            {
+                env.LogOnWithQuotes(1);
+                FieldInfo list = typeof(LinkerManager).GetField("netlinkerList", BindingFlags.NonPublic | BindingFlags.Static);
+                QuoteLinker first = ((Dictionary<int, QuoteLinker>)list.GetValue(null))[1];
+
+                // the quote server stays away past MaxLinkCount attempts while the application link is up
+                env.Server.Stop(true);
+                env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.Application && e.ClientNetState == ClientNetState.Disabled);
+                env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.Application && e.ClientNetState == ClientNetState.Enabled, 2);
+                StandInEnv.WaitUntil(() => ((Dictionary<int, QuoteLinker>)list.GetValue(null))[1] != first);
+                env.Server.Start();
+
+                env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.QuoteServer1 && e.ClientNetState == ClientNetState.Enabled, 2);
+                Assert.False(first.NetLinker.Enabled);
+                QuoteGoods goods = new QuoteGoods("81", "00700");
+                QuoteCategoryManager.VisibleGoods = new List<QuoteGoods> { goods };
+                // once the stand-in has taken the new link's check code
+                StandInEnv.WaitUntil(() => env.Server.Command("settle 81 00700 421.5").Contains("pushed to 1 "));
+                env.WaitFor<QuoteControlMessageEventArgs>(e => e.Goods == goods);
+                Assert.Equal(421.5m, goods.Settle);
+
+                // every quote link comes back, and no re-logon is left pending
+                FieldInfo resent = typeof(LinkerManager).GetField("IsReSendedLogin", BindingFlags.NonPublic | BindingFlags.Static);
+                StandInEnv.WaitUntil(() =>
+                {
+                    Dictionary<int, QuoteLinker> linkers = (Dictionary<int, QuoteLinker>)list.GetValue(null);
+                    lock (((System.Collections.ICollection)linkers).SyncRoot)
+                    {
+                        foreach (QuoteLinker linker in linkers.Values)
+                        {
+                            if (!linker.NetLinker.Enabled || linker.IsNeedReCreate)
+                            {
+                                return false;
+                            }
+                        }
+                    }
+                    return !(bool)resent.GetValue(null);
+                });
             }
         }
     }

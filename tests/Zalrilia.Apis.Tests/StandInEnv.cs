@@ -108,7 +108,7 @@ namespace Zalrilia.Apis.Tests
         /// <summary>
         /// Waits for the count-th event whose arguments are a T matching the test.
         /// </summary>
-        public T WaitFor<T>(Func<T, bool> match, int count = 1, int timeout = 10000) where T : EventArgs
+        public T WaitFor<T>(Func<T, bool> match, int count = 1, int timeout = 20000) where T : EventArgs
         {
             Stopwatch watch = Stopwatch.StartNew();
             lock (m_events)
@@ -137,7 +137,7 @@ namespace Zalrilia.Apis.Tests
         /// </summary>
         public static void WaitUntil(Func<bool> done)
         {
-            for (int wait = 0; wait < 100 && !done(); wait++)
+            for (int wait = 0; wait < 300 && !done(); wait++)
             {
                 Thread.Sleep(100);
             }

@@ -236,7 +236,7 @@ namespace Zalrilia.Apis.Communication
                 RaiseNetEvent(server, ClientNetState.Enabled);
                 return true;
             }
-            if (last != null)
+            if (last != null && !m_closed)
             {
                 RaiseNetEvent(last, ClientNetState.Disabled);
             }
