@@ -47,6 +47,26 @@ namespace Zalrilia.Example
             }
             // 行情窗口上显示的商品，控制信号作用于它们
             QuoteCategoryManager.VisibleGoods = goods;
+            // 行情连接断开后全部重连上时，像行情窗口那样重新订阅（新连接上服务器没有旧的订阅）
+            HashSet<ServerType> down = new HashSet<ServerType>();
+            LinkerManager.NetEvents += (s, e) =>
+            {
+                if (e.ServerInfo.ServerType == ServerType.Application || goods.Count == 0)
+                {
+                    return;
+                }
+                lock (down)
+                {
+                    if (e.ClientNetState == ClientNetState.Disabled)
+                    {
+                        down.Add(e.ServerInfo.ServerType);
+                    }
+                    else if (e.ClientNetState == ClientNetState.Enabled && down.Remove(e.ServerInfo.ServerType) && down.Count == 0)
+                    {
+                        LinkerManager.RequestNotifyQuote(goods);
+                    }
+                }
+            };
             LinkerManager.Response += (s, e) =>
             {
                 LogOnResponseData logOn = e.Data as LogOnResponseData;

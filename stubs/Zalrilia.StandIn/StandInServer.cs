@@ -451,12 +451,12 @@ namespace Zalrilia.StandIn
 
         /// <summary>
         /// close|rest &lt;exchange&gt; &lt;goodsGroup&gt; &lt;goodsCode|-&gt; [yyyyMMdd]; settle &lt;exchange&gt; &lt;goodsCode&gt; &lt;price&gt; [yyyy-MM-dd HH:mm:ss];
-        /// tick &lt;exchange&gt; &lt;code&gt; Part=value ...
+        /// tick &lt;exchange&gt; &lt;code&gt; Part=value ...; stop [quote]; start
         /// </summary>
         public string Command(string line)
         {
             string[] w = (line ?? string.Empty).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            string usage = "commands: close|rest <exchange> <goodsGroup> <goodsCode|-> [yyyyMMdd], settle <exchange> <goodsCode> <price> [yyyy-MM-dd HH:mm:ss], tick <exchange> <code> Part=value ..., quit";
+            string usage = "commands: close|rest <exchange> <goodsGroup> <goodsCode|-> [yyyyMMdd], settle <exchange> <goodsCode> <price> [yyyy-MM-dd HH:mm:ss], tick <exchange> <code> Part=value ..., stop [quote], start, quit";
             if (w.Length == 0)
             {
                 return usage;
@@ -470,6 +470,16 @@ namespace Zalrilia.StandIn
                     return w.Length < 4 ? usage : Settle(w);
                 case "tick":
                     return w.Length < 4 ? usage : AddTick(w);
+                case "stop":
+                    if (w.Length > 2 || (w.Length == 2 && w[1].ToLowerInvariant() != "quote"))
+                    {
+                        return usage;
+                    }
+                    Stop(w.Length == 2);
+                    return w.Length == 2 ? "quote port " + m_quotePort + " stopped" : "application port " + m_appPort + " and quote port " + m_quotePort + " stopped";
+                case "start":
+                    Start();
+                    return "application server 127.0.0.1:" + m_appPort + ", quote server 127.0.0.1:" + m_quotePort;
                 default:
                     return "unknown command '" + w[0] + "'; " + usage;
             }
