@@ -179,7 +179,14 @@ namespace Zalrilia.Apis.Tests
                 env.Server.Stop(true);
                 env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.Application && e.ClientNetState == ClientNetState.Disabled);
                 env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.Application && e.ClientNetState == ClientNetState.Enabled, 2);
-                StandInEnv.WaitUntil(() => ((Dictionary<int, QuoteLinker>)list.GetValue(null))[1] != first);
+                StandInEnv.WaitUntil(() =>
+                {
+                    Dictionary<int, QuoteLinker> linkers = (Dictionary<int, QuoteLinker>)list.GetValue(null);
+                    lock (((System.Collections.ICollection)linkers).SyncRoot)
+                    {
+                        return linkers[1] != first;
+                    }
+                });
                 env.Server.Start();
 
                 env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.QuoteServer1 && e.ClientNetState == ClientNetState.Enabled, 2);
