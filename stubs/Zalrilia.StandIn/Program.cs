@@ -17,8 +17,7 @@ namespace Zalrilia.StandIn
             }
             Console.OutputEncoding = new UTF8Encoding(false);
             StandInServer server = new StandInServer(args[0], appPort, quotePort);
-            server.Start();
-            Console.WriteLine("application server 127.0.0.1:" + server.AppPort + ", quote server 127.0.0.1:" + server.QuotePort);
+            Console.WriteLine(server.Command("start"));
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             {
