@@ -35,20 +35,23 @@ namespace Zalrilia.Example
             LinkerManager.QuoteControl += (s, e) => Print("QuoteControl", e.Goods.Id + " " + e.Message);
             LinkerManager.QuoteControl2 += (s, e) => Print("QuoteControl2", e.Goods.Id + " " + e.Message + " settle " + e.Goods.Settle);
 
-            LinkerManager.InitAppLinker(new Collection<ServerInfo> { new ServerInfo(ServerType.Application, args[0], short.Parse(args[1]), ServerLevel.MasterServer) });
-            LinkerManager.Login(args[2], args[3], "2.1.0");
-            Console.WriteLine("logging on; Enter closes all links");
-
             List<QuoteGoods> goods = new List<QuoteGoods>();
             for (int i = 4; i < args.Length; i++)
             {
                 string[] parts = args[i].Split(':');
+                if (parts.Length < 2)
+                {
+                    Console.WriteLine("goods must be given as exchange:code, not " + args[i]);
+                    return 2;
+                }
                 goods.Add(new QuoteGoods(parts[0], parts[1]));
             }
             // 行情窗口上显示的商品，控制信号作用于它们
             QuoteCategoryManager.VisibleGoods = goods;
-            // 行情连接断开后全部重连上时，像行情窗口那样重新订阅（新连接上服务器没有旧的订阅）
+            // 行情连接断开后全部重连上时，像行情窗口那样重新订阅（新连接上服务器没有旧的订阅）；
+            // 重登录后重建的行情连接连上时之前没有Disabled，同样要订阅
             HashSet<ServerType> down = new HashSet<ServerType>();
+            bool subscribed = false;
             LinkerManager.NetEvents += (s, e) =>
             {
                 if (e.ServerInfo.ServerType == ServerType.Application || goods.Count == 0)
@@ -61,9 +64,13 @@ namespace Zalrilia.Example
                     {
                         down.Add(e.ServerInfo.ServerType);
                     }
-                    else if (e.ClientNetState == ClientNetState.Enabled && down.Remove(e.ServerInfo.ServerType) && down.Count == 0)
+                    else if (e.ClientNetState == ClientNetState.Enabled)
                     {
-                        LinkerManager.RequestNotifyQuote(goods);
+                        down.Remove(e.ServerInfo.ServerType);
+                        if (subscribed && down.Count == 0)
+                        {
+                            LinkerManager.RequestNotifyQuote(goods);
+                        }
                     }
                 }
             };
@@ -81,7 +88,16 @@ namespace Zalrilia.Example
                 {
                     LinkerManager.RequestNotifyQuote(goods);
                 }
+                lock (down)
+                {
+                    subscribed = true;
+                }
             };
+
+            // 先挂好登录应答的处理，再发起登录
+            LinkerManager.InitAppLinker(new Collection<ServerInfo> { new ServerInfo(ServerType.Application, args[0], short.Parse(args[1]), ServerLevel.MasterServer) });
+            LinkerManager.Login(args[2], args[3], "2.1.0");
+            Console.WriteLine("logging on; Enter closes all links");
 
             Console.ReadLine();
             if (LinkerManager.AppLink != null)

@@ -81,21 +81,22 @@ namespace Zalrilia.Apis.CommBiz
                 }
                 LinkerManager.RaiseNetEvent(e);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AddinConsole.FileLog.Write(ex);
             }
         }
 
         //加入超时连接
         private static void AddOutimeQuoteLinke(int type, string address)
         {
-            if (OutTimeQuoteLinker.ContainsKey(type))
+            lock (OutTimeQuoteLinker)
             {
-                OutTimeQuoteLinker[type] = address;
-            }
-            else
-            {
-                lock (OutTimeQuoteLinker)
+                if (OutTimeQuoteLinker.ContainsKey(type))
+                {
+                    OutTimeQuoteLinker[type] = address;
+                }
+                else
                 {
                     OutTimeQuoteLinker.Add(type, address);
                 }
@@ -105,9 +106,12 @@ namespace Zalrilia.Apis.CommBiz
         //删除已连接服务器从超时列表中
         private static void RemoveOutimeQuoteLinke(int type)
         {
-            if (OutTimeQuoteLinker.ContainsKey(type))
+            lock (OutTimeQuoteLinker)
             {
-                OutTimeQuoteLinker.Remove(type);
+                if (OutTimeQuoteLinker.ContainsKey(type))
+                {
+                    OutTimeQuoteLinker.Remove(type);
+                }
             }
         }
 
@@ -225,7 +229,7 @@ namespace Zalrilia.Apis.CommBiz
                 return;
 
             //和数据库字段对应
-            if (!string.IsNullOrEmpty(tikPart[enumQP].ToString()))
+            if (!string.IsNullOrEmpty(tikPart[enumQP].ToString()) && tikPart[enumQP].ToString() != "N/A")
             {
                 long SendeData = 0;
                 long.TryParse(tikPart[enumQP].ToString(), out SendeData);

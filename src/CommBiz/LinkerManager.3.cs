@@ -59,6 +59,7 @@ namespace Zalrilia.Apis.CommBiz
                             string key = QuoteExCode + " " + strGoodsType;
 
                             int lDate = BitConverter.ToInt32(e.Data, i + 2);
+                            tradeDate = DateTime.MinValue;
                             if (lDate > 0)
                             {
                                 tradeDate = ApplicationParamater.BasicDateTime.AddSeconds(lDate);
@@ -328,6 +329,8 @@ namespace Zalrilia.Apis.CommBiz
                         {
                             NightStart = ApplicationParamater.BasicDateTime.AddSeconds(value).ToString("HHmm");
                         }
+                        //每条记录39字节: 跳过本条余下的字节
+                        i += 7;
 
                         ExchangeChange change = new ExchangeChange(QuoteExCode, gType, tradeDate);
 

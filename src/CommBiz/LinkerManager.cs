@@ -243,24 +243,24 @@ namespace Zalrilia.Apis.CommBiz
             if (string.IsNullOrEmpty(ipInfo)) return;
             if (string.IsNullOrEmpty(port)) return;
 
-            if (linkerStatus.ContainsKey(id))
+            lock (linkerStatus)
             {
-                if (linkerStatus[id] == null)
+                if (linkerStatus.ContainsKey(id))
                 {
-                    LinkerStatus ls = new LinkerStatus(Name, ipInfo, port, available);
-                    linkerStatus[id] = ls;
+                    if (linkerStatus[id] == null)
+                    {
+                        LinkerStatus ls = new LinkerStatus(Name, ipInfo, port, available);
+                        linkerStatus[id] = ls;
+                    }
+                    else
+                    {
+                        linkerStatus[id].Ip = ipInfo;
+                        linkerStatus[id].Name = Name;
+                        linkerStatus[id].Port = port;
+                        linkerStatus[id].IsEnabled = available;
+                    }
                 }
                 else
-                {
-                    linkerStatus[id].Ip = ipInfo;
-                    linkerStatus[id].Name = Name;
-                    linkerStatus[id].Port = port;
-                    linkerStatus[id].IsEnabled = available;
-                }
-            }
-            else
-            {
-                lock (linkerStatus)
                 {
                     LinkerStatus ls = new LinkerStatus(Name, ipInfo, port, available);
                     linkerStatus.Add(id, ls);
@@ -283,7 +283,7 @@ namespace Zalrilia.Apis.CommBiz
         public static string TestServerSpeed(string ip, short port,ProxyServerInfo proxy)
         {
             int speed=-1;
-            speed = TcpLink.TestSpeed(ip,port ,null);
+            speed = TcpLink.TestSpeed(ip,port ,proxy);
 
             if (speed.Equals(-1))
 
@@ -490,29 +490,35 @@ namespace Zalrilia.Apis.CommBiz
         {
             List<ServerInfo> sts = new List<ServerInfo>();
 
-            int speed = 0;
             Thread thred;
             foreach (ServerInfo serverinfo in ser)
             {
                 thred = new Thread(() =>
                 {
-                    speed = TcpLink.TestSpeed(serverinfo.Address,(int) serverinfo.Port,
+                    int speed = TcpLink.TestSpeed(serverinfo.Address,(int) serverinfo.Port,
                         ApplicationParamater.ServerList.Proxy);
                     FileLog.Write("address:" + (int)serverinfo.ServerType+" "+serverinfo.Address + ":" + serverinfo.Port.ToString() + "的连接速度为：" + speed.ToString());
-                    sts.Add(serverinfo);
+                    lock (sts)
+                    {
+                        if (!sts.Contains(serverinfo))
+                            sts.Add(serverinfo);
+                    }
                 });
                 thred.Start();
             }
             Thread.Sleep(6000);
-            foreach (ServerInfo serverinfo in ser)
+            lock (sts)
             {
-                if (!sts.Contains(serverinfo))
+                foreach (ServerInfo serverinfo in ser)
                 {
-                    sts.Add(serverinfo);
+                    if (!sts.Contains(serverinfo))
+                    {
+                        sts.Add(serverinfo);
+                    }
                 }
+
+                return new List<ServerInfo>(sts);
             }
-          
-            return sts;
         }
 
         #endregion

@@ -134,6 +134,18 @@ namespace Zalrilia.Apis.Tests
                 Assert.Equal("127.0.0.1:" + env.Server.AppPort, address);
                 Assert.Equal(LinkerUseStatus.Smooth, status);
 
+                // disposed while its thread starts: no exception escapes the thread (it would end the client)
+                Exception escaped = null;
+                UnhandledExceptionEventHandler watch = (o, x) => escaped = (Exception)x.ExceptionObject;
+                AppDomain.CurrentDomain.UnhandledException += watch;
+                AppTestLinker dropped = new AppTestLinker(env.AppServer);
+                dropped.ResponseTest = (a, s, ms) => { };
+                dropped.TestSpeed();
+                dropped.Dispose();
+                System.Threading.Thread.Sleep(500);
+                AppDomain.CurrentDomain.UnhandledException -= watch;
+                Assert.Null(escaped);
+
                 env.Server.Stop();
                 Assert.Equal("> 6000", LinkerManager.TestServerSpeed("127.0.0.1", (short)env.Server.AppPort, null));
             }
@@ -159,6 +171,30 @@ namespace Zalrilia.Apis.Tests
                 // the log-on sent again goes to ResponseRepeat: a new check code, and no second log-on answer
                 StandInEnv.WaitUntil(() => (string)checkCode.GetValue(null) != firstCode);
                 Assert.Single(env.All<CommBizResponse>(e => e.Data is LogOnResponseData));
+
+                // the quote port drops again while the reconnect is still raising Enabled: the link comes back once more
+                Func<ClientNetEventArgs, bool> quoteEnabled = e => e.ServerInfo.ServerType == ServerType.QuoteServer1 && e.ClientNetState == ClientNetState.Enabled;
+                Func<ClientNetEventArgs, bool> quoteDisabled = e => e.ServerInfo.ServerType == ServerType.QuoteServer1 && e.ClientNetState == ClientNetState.Disabled;
+                int enabled = env.All(quoteEnabled).Count;
+                bool dropped = false;
+                EventHandler<ClientNetEventArgs> dropAgain = (s, e) =>
+                {
+                    if (!dropped && quoteEnabled(e))
+                    {
+                        dropped = true;
+                        int disabled = env.All(quoteDisabled).Count;
+                        env.Server.Stop(true);
+                        env.WaitFor(quoteDisabled, disabled + 1);
+                        env.Server.Start();
+                    }
+                };
+                int lost = env.All(quoteDisabled).Count;
+                env.Server.Stop(true);
+                env.WaitFor(quoteDisabled, lost + 1);
+                LinkerManager.NetEvents += dropAgain;
+                env.Server.Start();
+                env.WaitFor(quoteEnabled, enabled + 2);
+                LinkerManager.NetEvents -= dropAgain;
 
                 LinkerManager.CloseAllLinker();
                 Assert.False(LinkerManager.AppLink.IsEnabled());

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -9,8 +11,10 @@ using Zalrilia.Apis.CommBiz;
 using Zalrilia.Apis.CommBiz.DataModel;
 using Zalrilia.Apis.CommonControl;
 using Zalrilia.Apis.CommonControl.Quote;
+using Zalrilia.Apis.Communication;
 using Zalrilia.Apis.Data;
 using Zalrilia.Apis.Data.CommResponse;
+using Zalrilia.Communication;
 using Zalrilia.Messages;
 using Zalrilia.Quote;
 using CommBizResponse = Zalrilia.Apis.CommBiz.ResponseEventArgs;
@@ -102,6 +106,17 @@ namespace Zalrilia.Apis.Tests
                 Assert.Equal(2, reply('s', ServerType.QuoteServer2)[0].Count);
                 Assert.Equal(4, reply('k', ServerType.QuoteServer1)[0].Count);
                 Assert.Equal(1, reply('x', ServerType.QuoteServer1)[0].Count);
+
+                // guest's rights hold exchange 81 only: a chart of exchange 250 goes to no link
+                LinkerManager.CloseAllLinker();
+                NetLinker.ApplicotionLogOn = false;
+                Assert.Equal(LogOnState.Success, env.LogOn("guest", "guest123").State);
+                LinkerManager.CreateQuoteLinker();
+                env.WaitFor<ClientNetEventArgs>(e => e.ServerInfo.ServerType == ServerType.QuoteServer1 && e.ClientNetState == ClientNetState.Enabled, 2);
+                LinkerManager.RequestHisQuoteChart(new ReqViewHisArgs { ExchangeCode = "250", WareCode = "AU100", WareSort = "23", ReqType = "k", DataLen = 10 });
+                LinkerManager.RequestHisQuoteChart(new ReqViewHisArgs { ExchangeCode = "81", WareCode = "00700", WareSort = "0", ReqType = "k", DataLen = 10 });
+                byte[] chart = (byte[])env.WaitFor<CommBizResponse>(r => r.Data is byte[] && r.FunCode == 'k', 2).Data;
+                Assert.Equal("81", MessageDataResolver.ToXmlDataSet(Encoding.UTF8.GetString(chart, 1, chart.Length - 1)).Primary["ExchangeId"].Value);
             }
         }
 
@@ -126,6 +141,42 @@ namespace Zalrilia.Apis.Tests
                 history = env.WaitFor<GoodsGroupConfigEventArgs>(e => e.Config.HistoryMark != null && e.Config.Id == "82 5");
                 Assert.Equal("2000,2330,0900,1530,0855,1955", history.Config.HistoryMark);
                 StandInEnv.WaitUntil(() => ExchangeManager.ChangeList.Count == 2);
+
+                // a quote server's 't' reply with two records of 39 bytes: each is read from its own bytes
+                byte[] data = new byte[10 + 2 * 39];
+                data[0] = (byte)'t';
+                DateTime day = new DateTime(2026, 12, 8);
+                for (int at = 10; at < data.Length; at += 39)
+                {
+                    data[at] = (byte)(at == 10 ? 81 : 82);
+                    BitConverter.GetBytes((int)(day - ApplicationParamater.BasicDateTime).TotalSeconds).CopyTo(data, at + 3);
+                    for (int k = 0; k < 6; k++)
+                    {
+                        BitConverter.GetBytes((int)(day.AddHours(9 + k) - ApplicationParamater.BasicDateTime).TotalSeconds).CopyTo(data, at + 11 + 4 * k);
+                    }
+                }
+                TcpListener listener = null;
+                for (int port = 23000; listener == null; port++)
+                {
+                    try
+                    {
+                        listener = new TcpListener(IPAddress.Loopback, port);
+                        listener.Start();
+                    }
+                    catch (SocketException)
+                    {
+                        listener = null;
+                    }
+                }
+                LinkerManager.InitQuoteLinker(new Collection<ServerInfo> { new ServerInfo(ServerType.QuoteServer1, "127.0.0.1", (short)((IPEndPoint)listener.LocalEndpoint).Port, ServerLevel.MasterServer) });
+                using (TcpClient server = listener.AcceptTcpClient())
+                {
+                    byte[] frame = new Datagram(1, (ushort)ReqHisQuote.ReqHisQuoteMultiLine, data).ToBytes();
+                    server.GetStream().Write(frame, 0, frame.Length);
+                    history = env.WaitFor<GoodsGroupConfigEventArgs>(e => e.Config.HistoryMark != null && e.Config.Id == "82 0");
+                    Assert.Equal("0900,1000,1100,1200,1300,1400", history.Config.HistoryMark);
+                }
+                listener.Stop();
             }
         }
 

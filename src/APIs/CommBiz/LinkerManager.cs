@@ -107,8 +107,9 @@ namespace Zalrilia.Apis.CommBiz
                         break;
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                AddinConsole.FileLog.Write(ex);
             }
         }
 
@@ -396,7 +397,7 @@ namespace Zalrilia.Apis.CommBiz
             System.Text.Encoding gb2312 = System.Text.Encoding.GetEncoding(936); //cp936
             System.Text.Encoding unicode = System.Text.Encoding.GetEncoding("Unicode");
 
-            Byte[] inBytes = System.Text.Encoding.Default.GetBytes(strGB2312);
+            Byte[] inBytes = gb2312.GetBytes(strGB2312);
             Byte[] outBytes = System.Text.Encoding.Convert(gb2312, unicode, inBytes);
 
             return System.Text.Encoding.Unicode.GetString(outBytes);

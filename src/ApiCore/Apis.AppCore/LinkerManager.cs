@@ -260,6 +260,8 @@ namespace Zalrilia.Apis.CommBiz
             ConverPack pack = new ConverPack();
             foreach (QuoteGoods goods in goodslist)
             {
+                if (goods.Config == null)
+                    continue;
                 req = new ReqHisQuoteMultiLine();
                 req.DataLen = "0";
                 req.ExchangeId = goods.ExchangeCode;
@@ -499,24 +501,27 @@ namespace Zalrilia.Apis.CommBiz
             int index = 0;
             if (string.IsNullOrEmpty(sort))
                 sort = "0";
-            string section = PremissionHelper.QuotePremission;
+            string section = "," + PremissionHelper.QuotePremission;
             string ttt = "";
             bool bSortnull = false;
             if (string.IsNullOrEmpty(sort) || sort == "0")
             {
-                ttt = exchange + "_";
+                ttt = "," + exchange + "_";
                 bSortnull = true;
             }
             else
-                ttt = exchange + "_" + sort + "_";
+                ttt = "," + exchange + "_" + sort + "_";
 
             int iS = section.IndexOf(ttt);
             if (iS < 0 && sort != "0")
             {
-                ttt = exchange + "_";
+                ttt = "," + exchange + "_";
                 bSortnull = true;
                 iS = section.IndexOf(ttt);
             }
+            //权限中没有该交易所
+            if (iS < 0)
+                return index;
             int iE = section.IndexOf("_", iS + 1);
             if (bSortnull)
             {

@@ -276,6 +276,11 @@ namespace Zalrilia.Apis.Communication
                 {
                     m_retryThread = null;
                 }
+                //连上后运行事件处理时又断开：那时的重连因本线程还在而跳过，这里补上
+                if (!m_enabled)
+                {
+                    StartRetry();
+                }
             }
         }
 

@@ -117,12 +117,13 @@ namespace Zalrilia.Apis.CommBiz
             System.Threading.Thread thr = new System.Threading.Thread(delegate()
             {
                 DateTime dtStart = DateTime.Now;
-
-                if (Linker.CreateConnectDisRepair())
+                //Dispose会把Linker置空，测速线程用自己的引用
+                TcpLink linker = Linker;
+                if (linker != null && linker.CreateConnectDisRepair())
                 {
 
                     ConTimeSpan = DateTime.Now - dtStart;
-                    Linker.Send(Datagram);
+                    linker.Send(Datagram);
                 }
                 else
                 {

@@ -121,6 +121,8 @@ namespace Zalrilia.Apis.CommBiz
         /// </summary>
         private static DABase.QuoteNews UnpackNews(MessageData.XmlDataSet pRs)
         {
+            if (null == pRs)
+                return null;
             if (!pRs.Primary.Contains("Exchange") || !pRs.Primary.Contains("SecCode"))
             {
                 cons.FileLog.Write("解析报价新闻出错:" + pRs.ToString());
@@ -285,6 +287,8 @@ namespace Zalrilia.Apis.CommBiz
                                     break;
                                 case 1:
                                     int index = serverAttrGroup[i].LastIndexOf(':');
+                                    if (index < 0)
+                                        break;
                                     host = serverAttrGroup[i].Substring(0, index);
                                     string p = serverAttrGroup[i].Substring(index + 1);
                                     short.TryParse(p, out port);

@@ -73,7 +73,7 @@ namespace Zalrilia.Apis.CommBiz
 									{
 										text2 = item4["Exchange"].Value.ToString();
 									}
-									if (string.IsNullOrEmpty(ApplicationParamater.TradeGoodsString) || ApplicationParamater.TradeGoodsString.Contains(text2 + "_" + text))
+									if (string.IsNullOrEmpty(ApplicationParamater.TradeGoodsString) || ("," + ApplicationParamater.TradeGoodsString + ",").Contains("," + text2 + "_" + text + ","))
 									{
 										if (text2 != QuoteCategoryManager.NominalExchangeCode)
 										{

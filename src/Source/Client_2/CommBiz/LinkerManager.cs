@@ -67,6 +67,7 @@ namespace Zalrilia.Apis.CommBiz
             if (eResponseUpdateMode == UpdateMode.Force)
             {
                 eState = CommResponse.LogOnState.VersionNotAllowed;
+                NetLinker.ApplicotionLogOn = false;
 
                 ResponseData = new CommResponse.LogOnResponseData(eState, maxVersion, eResponseUpdateMode);
 
