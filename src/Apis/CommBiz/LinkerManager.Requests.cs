@@ -21,12 +21,12 @@ namespace Zalrilia.Apis.CommBiz
 			{
 				string datagram = MessageDataResolver.FromDatagram(e.Datagram);
 				XmlDataSet xmlDataSet = MessageDataResolver.ToXmlDataSet(datagram);
-				if ((object)xmlDataSet == null)
+				if (xmlDataSet == null)
 				{
 					return;
 				}
-				DataTable item = null;
-				DataTable item2 = null;
+				DataTable quoteMenu = null;
+				DataTable nominalQuote = null;
 				if ((AppFunction)e.FunctionCode == AppFunction.AdditionalGoods)
 				{
 					QuoteLinker.NominalQuoteIsReturn = true;
@@ -36,141 +36,140 @@ namespace Zalrilia.Apis.CommBiz
 					}
 					if (xmlDataSet.Count > 0)
 					{
-						item = Caches.MemoryData[MemoryCacheType.QuoteMenu];
-						item2 = Caches.MemoryData[MemoryCacheType.NominalQuote];
-						lock (item)
+						quoteMenu = Caches.MemoryData[MemoryCacheType.QuoteMenu];
+						nominalQuote = Caches.MemoryData[MemoryCacheType.NominalQuote];
+						lock (quoteMenu)
 						{
-							DataRow[] array = item.Select("Exchange='" + QuoteCategoryManager.NominalExchangeCode + "'");
-							if (array != null && !QuoteCategoryManager.HasNominal)
+							DataRow[] nominalRows = quoteMenu.Select("Exchange='" + QuoteCategoryManager.NominalExchangeCode + "'");
+							if (nominalRows != null && !QuoteCategoryManager.HasNominal)
 							{
 								QuoteCategoryManager.HasNominal = true;
-								DataRow[] array2 = array;
-								foreach (DataRow item3 in array2)
+								foreach (DataRow row in nominalRows)
 								{
-									item.Rows.Remove(item3);
+									quoteMenu.Rows.Remove(row);
 								}
-								if (DelCacheGoodsByExchange != null && array.Length > 0)
+								if (DelCacheGoodsByExchange != null && nominalRows.Length > 0)
 								{
 									DelCacheGoodsByExchange(QuoteCategoryManager.NominalExchangeCode, null);
 								}
 							}
-							int num = 0;
+							int pos = 0;
 							{
-								foreach (XmlDataRow item4 in xmlDataSet[0])
+								foreach (XmlDataRow goodsRow in xmlDataSet[0])
 								{
-									string text = string.Empty;
-									if (item4.Contains("SecCode") && !string.IsNullOrEmpty(item4["SecCode"].Value.ToString()) && item4["SecCode"].Value.ToString() != "N/A")
+									string secCode = string.Empty;
+									if (goodsRow.Contains("SecCode") && !string.IsNullOrEmpty(goodsRow["SecCode"].Value.ToString()) && goodsRow["SecCode"].Value.ToString() != "N/A")
 									{
-										text = item4["SecCode"].Value.ToString();
-										num = text.IndexOf('\0', 0);
-										if (num > 0)
+										secCode = goodsRow["SecCode"].Value.ToString();
+										pos = secCode.IndexOf('\0', 0);
+										if (pos > 0)
 										{
-											text = text.Substring(0, num);
+											secCode = secCode.Substring(0, pos);
 										}
 									}
-									string text2 = string.Empty;
-									if (item4.Contains("Exchange") && !string.IsNullOrEmpty(item4["Exchange"].Value.ToString()) && item4["Exchange"].Value.ToString() != "N/A")
+									string exchange = string.Empty;
+									if (goodsRow.Contains("Exchange") && !string.IsNullOrEmpty(goodsRow["Exchange"].Value.ToString()) && goodsRow["Exchange"].Value.ToString() != "N/A")
 									{
-										text2 = item4["Exchange"].Value.ToString();
+										exchange = goodsRow["Exchange"].Value.ToString();
 									}
-									if (string.IsNullOrEmpty(ApplicationParamater.TradeGoodsString) || ("," + ApplicationParamater.TradeGoodsString + ",").Contains("," + text2 + "_" + text + ","))
+									if (string.IsNullOrEmpty(ApplicationParamater.TradeGoodsString) || ("," + ApplicationParamater.TradeGoodsString + ",").Contains("," + exchange + "_" + secCode + ","))
 									{
-										if (text2 != QuoteCategoryManager.NominalExchangeCode)
+										if (exchange != QuoteCategoryManager.NominalExchangeCode)
 										{
-											AddinConsole.FileLog.Write(text2 + " " + text + "  已过滤，它不属于交易所:" + QuoteCategoryManager.NominalExchangeCode);
+											AddinConsole.FileLog.Write(exchange + " " + secCode + "  已过滤，它不属于交易所:" + QuoteCategoryManager.NominalExchangeCode);
 											continue;
 										}
-										DataRow dataRow = item.Rows.Find(new object[2] { text2, text });
-										if (dataRow == null)
+										DataRow menuRow = quoteMenu.Rows.Find(new object[2] { exchange, secCode });
+										if (menuRow == null)
 										{
-											dataRow = item.NewRow();
-											dataRow["Exchange"] = text2;
-											dataRow["SecCode"] = text;
-											item.Rows.Add(dataRow);
+											menuRow = quoteMenu.NewRow();
+											menuRow["Exchange"] = exchange;
+											menuRow["SecCode"] = secCode;
+											quoteMenu.Rows.Add(menuRow);
 										}
-										if (item4.Contains("SName") && !string.IsNullOrEmpty(item4["SName"].Value.ToString()) && item4["SName"].Value.ToString() != "N/A")
+										if (goodsRow.Contains("SName") && !string.IsNullOrEmpty(goodsRow["SName"].Value.ToString()) && goodsRow["SName"].Value.ToString() != "N/A")
 										{
-											dataRow["Name"] = item4["SName"].Value.ToString();
+											menuRow["Name"] = goodsRow["SName"].Value.ToString();
 										}
-										string text3 = "0";
-										if (text2 == "250")
+										string sort = "0";
+										if (exchange == "250")
 										{
-											dataRow["Sort"] = 23;
+											menuRow["Sort"] = 23;
 										}
-										else if (item4.Contains("Sort") && !string.IsNullOrEmpty(item4["Sort"].Value.ToString()) && item4["Sort"].Value.ToString() != "N/A")
+										else if (goodsRow.Contains("Sort") && !string.IsNullOrEmpty(goodsRow["Sort"].Value.ToString()) && goodsRow["Sort"].Value.ToString() != "N/A")
 										{
-											dataRow["Sort"] = item4["Sort"].Value.ToString();
+											menuRow["Sort"] = goodsRow["Sort"].Value.ToString();
 										}
-										text3 = dataRow["Sort"].ToString();
-										string text4 = string.Empty;
-										string text5 = string.Empty;
-										if (item4.Contains("HqExchange") && !string.IsNullOrEmpty(item4["HqExchange"].Value.ToString()) && item4["HqExchange"].Value.ToString() != "N/A")
+										sort = menuRow["Sort"].ToString();
+										string hqExchange = string.Empty;
+										string hqCode = string.Empty;
+										if (goodsRow.Contains("HqExchange") && !string.IsNullOrEmpty(goodsRow["HqExchange"].Value.ToString()) && goodsRow["HqExchange"].Value.ToString() != "N/A")
 										{
-											text4 = item4["HqExchange"].Value.ToString();
-											dataRow["SectorCode"] = text4;
+											hqExchange = goodsRow["HqExchange"].Value.ToString();
+											menuRow["SectorCode"] = hqExchange;
 										}
-										if (item4.Contains("HqCode") && !string.IsNullOrEmpty(item4["HqCode"].Value.ToString()) && item4["HqCode"].Value.ToString() != "N/A")
+										if (goodsRow.Contains("HqCode") && !string.IsNullOrEmpty(goodsRow["HqCode"].Value.ToString()) && goodsRow["HqCode"].Value.ToString() != "N/A")
 										{
-											text5 = item4["HqCode"].Value.ToString();
-											dataRow["RelateCode"] = text5;
+											hqCode = goodsRow["HqCode"].Value.ToString();
+											menuRow["RelateCode"] = hqCode;
 										}
-										if (item4.Contains("IsValid") && !string.IsNullOrEmpty(item4["IsValid"].Value.ToString()) && item4["IsValid"].Value.ToString() != "N/A")
+										if (goodsRow.Contains("IsValid") && !string.IsNullOrEmpty(goodsRow["IsValid"].Value.ToString()) && goodsRow["IsValid"].Value.ToString() != "N/A")
 										{
-											if (item4["IsValid"].Value.ToString().Equals("0"))
+											if (goodsRow["IsValid"].Value.ToString().Equals("0"))
 											{
-												dataRow.Delete();
+												menuRow.Delete();
 												continue;
 											}
-											dataRow["IsValid"] = item4["IsValid"].Value.ToString();
+											menuRow["IsValid"] = goodsRow["IsValid"].Value.ToString();
 										}
 										else
 										{
-											dataRow["IsValid"] = "1";
+											menuRow["IsValid"] = "1";
 										}
-										if (item4.Contains("DPlace") && !string.IsNullOrEmpty(item4["DPlace"].Value.ToString()) && item4["DPlace"].Value.ToString() != "N/A")
+										if (goodsRow.Contains("DPlace") && !string.IsNullOrEmpty(goodsRow["DPlace"].Value.ToString()) && goodsRow["DPlace"].Value.ToString() != "N/A")
 										{
-											dataRow["DecimalPlace"] = item4["DPlace"].Value.ToString();
+											menuRow["DecimalPlace"] = goodsRow["DPlace"].Value.ToString();
 										}
-										if (item4.Contains("MarketCode") && !string.IsNullOrEmpty(item4["MarketCode"].Value.ToString()) && item4["MarketCode"].Value.ToString() != "N/A")
+										if (goodsRow.Contains("MarketCode") && !string.IsNullOrEmpty(goodsRow["MarketCode"].Value.ToString()) && goodsRow["MarketCode"].Value.ToString() != "N/A")
 										{
-											dataRow["MarketCode"] = item4["MarketCode"].Value.ToString();
+											menuRow["MarketCode"] = goodsRow["MarketCode"].Value.ToString();
 										}
-										if (item4.Contains("MinQPrice") && !string.IsNullOrEmpty(item4["MinQPrice"].Value.ToString()) && item4["MinQPrice"].Value.ToString() != "N/A")
+										if (goodsRow.Contains("MinQPrice") && !string.IsNullOrEmpty(goodsRow["MinQPrice"].Value.ToString()) && goodsRow["MinQPrice"].Value.ToString() != "N/A")
 										{
-											dataRow["MiniFluct"] = item4["MinQPrice"].Value.ToString();
+											menuRow["MiniFluct"] = goodsRow["MinQPrice"].Value.ToString();
 										}
-										DataRow dataRow2 = null;
+										DataRow nominalRow = null;
 										lock (KeysWizard.SyncObj)
 										{
-											DataRow[] array3 = item2.Select("Value='" + text2 + "' And Value2='" + text + "'");
-											if (array3.Length > 0)
+											DataRow[] quoteRows = nominalQuote.Select("Value='" + exchange + "' And Value2='" + secCode + "'");
+											if (quoteRows.Length > 0)
 											{
-												dataRow2 = array3[0];
+												nominalRow = quoteRows[0];
 											}
 											else
 											{
-												dataRow2 = item2.NewRow();
-												item2.Rows.Add(dataRow2);
+												nominalRow = nominalQuote.NewRow();
+												nominalQuote.Rows.Add(nominalRow);
 											}
 										}
-										dataRow2["Value"] = text2;
-										dataRow2["Value2"] = text;
-										dataRow2["ChooseCode"] = dataRow["MarketCode"];
-										dataRow2["Name"] = dataRow["Name"];
-										dataRow2["Remark"] = QuoteCategoryManager.NominalExchangeAbbr;
-										dataRow2["Type"] = 1;
-										dataRow2["Spell"] = ConvertHelper.GetPinYinFromChsWord(dataRow["Name"].ToString());
-										AddinConsole.FileLog.Write("接收到第三方行情商品信息:" + QuoteCategoryManager.NominalExchangeAbbr + " " + text2 + " " + text3 + " " + text);
-										if (!string.IsNullOrEmpty(text4) && !string.IsNullOrEmpty(text5) && !string.IsNullOrEmpty(text3))
+										nominalRow["Value"] = exchange;
+										nominalRow["Value2"] = secCode;
+										nominalRow["ChooseCode"] = menuRow["MarketCode"];
+										nominalRow["Name"] = menuRow["Name"];
+										nominalRow["Remark"] = QuoteCategoryManager.NominalExchangeAbbr;
+										nominalRow["Type"] = 1;
+										nominalRow["Spell"] = ConvertHelper.GetPinYinFromChsWord(menuRow["Name"].ToString());
+										AddinConsole.FileLog.Write("接收到第三方行情商品信息:" + QuoteCategoryManager.NominalExchangeAbbr + " " + exchange + " " + sort + " " + secCode);
+										if (!string.IsNullOrEmpty(hqExchange) && !string.IsNullOrEmpty(hqCode) && !string.IsNullOrEmpty(sort))
 										{
-											RequestOpenClose(text4, text5, text3);
+											RequestOpenClose(hqExchange, hqCode, sort);
 										}
 									}
 								}
 							}
 						}
-						item.AcceptChanges();
-						item2.AcceptChanges();
+						quoteMenu.AcceptChanges();
+						nominalQuote.AcceptChanges();
 					}
 					else
 					{
@@ -195,10 +194,10 @@ namespace Zalrilia.Apis.CommBiz
 					}
 					else if (ApplicationParamater.MarketInfo.RootEnabled && ApplicationParamater.MarketInfo.OpenCloseTimeRequestEnable)
 					{
-						foreach (KeyValuePair<int, QuoteLinker> netlinker2 in netlinkerList)
+						foreach (KeyValuePair<int, QuoteLinker> netlinker in netlinkerList)
 						{
-							AddinConsole.FileLog.Write("请求开收盘时间:链路:" + netlinker2.Key);
-							RequestOpenClose(netlinker2.Value);
+							AddinConsole.FileLog.Write("请求开收盘时间:链路:" + netlinker.Key);
+							RequestOpenClose(netlinker.Value);
 						}
 					}
 				}
@@ -262,29 +261,29 @@ namespace Zalrilia.Apis.CommBiz
 			}
 			try
 			{
-				Dictionary<int, XmlDataTable> dictionary = new Dictionary<int, XmlDataTable>();
+				Dictionary<int, XmlDataTable> connector = new Dictionary<int, XmlDataTable>();
 				foreach (KeyValuePair<int, QuoteLinker> netlinker in netlinkerList)
 				{
-					dictionary.Add(netlinker.Key, new XmlDataTable(Guid.NewGuid().ToString()));
+					connector.Add(netlinker.Key, new XmlDataTable(Guid.NewGuid().ToString()));
 				}
-				string stringQuoteHistoryRequestType = EnumTypeToString.GetStringQuoteHistoryRequestType(CommResponse.QuoteHistoryRequestType.CODE_QUOTETIK);
-				ConverPack converPack = new ConverPack();
+				string typeName = EnumTypeToString.GetStringQuoteHistoryRequestType(CommResponse.QuoteHistoryRequestType.CODE_QUOTETIK);
+				ConverPack pack = new ConverPack();
 				foreach (QuoteGoods reqQuote in reqQuotes)
 				{
-					ReqHisQuoteTik obj = new ReqHisQuoteTik
+					ReqHisQuoteTik req = new ReqHisQuoteTik
 					{
 						ExchangeId = reqQuote.ExchangeCode,
 						GoodsCode = reqQuote.GoodsCode,
-						Sort = string.Empty + (int)reqQuote.Sort,
-						Type = stringQuoteHistoryRequestType
+						Sort = string.Empty + reqQuote.Sort,
+						Type = typeName
 					};
-					int serverIndex = GetServerIndex(obj.ExchangeId, obj.Sort);
-					AddSendQuest(serverIndex, converPack.ReqHisQuoteTikToRow(obj), dictionary);
+					int serverIndex = GetServerIndex(req.ExchangeId, req.Sort);
+					AddSendQuest(serverIndex, pack.ReqHisQuoteTikToRow(req), connector);
 				}
 				{
-					foreach (KeyValuePair<int, XmlDataTable> item in dictionary)
+					foreach (KeyValuePair<int, XmlDataTable> pair in connector)
 					{
-						RequestHisQuote(ReqHisQuote.ReqHisQuoteNotify, item.Value, item.Key);
+						RequestHisQuote(ReqHisQuote.ReqHisQuoteNotify, pair.Value, pair.Key);
 					}
 					return;
 				}
@@ -372,7 +371,7 @@ namespace Zalrilia.Apis.CommBiz
 		{
 			XmlDataRow xmlDataRow = new XmlDataRow();
 			xmlDataRow.Add(new XmlFieldValue("ExchangeId", FieldValueType.Byte, good.ExchangeCode));
-			xmlDataRow.Add(new XmlFieldValue("GoodsGroupId", FieldValueType.Byte, ((int)good.Sort).ToString()));
+			xmlDataRow.Add(new XmlFieldValue("GoodsGroupId", FieldValueType.Byte, good.Sort.ToString()));
 			xmlDataRow.Add(new XmlFieldValue("GoodsCode", FieldValueType.String, "0"));
 			xmlDataRow.Add(new XmlFieldValue("Type", FieldValueType.Byte, string.Empty + '|'));
 			xmlDataRow.Add(new XmlFieldValue("DataLen", FieldValueType.Int32, QuoteCategoryManager.NominalExchangeCode));
@@ -405,17 +404,16 @@ namespace Zalrilia.Apis.CommBiz
 			{
 				return;
 			}
-			DataRow[] byQuery = QuoteCategoryManager.GetGoodsByQuery(QuoteCategoryManager.NominalExchangeCode);
-			int result = 0;
-			DataRow[] array = byQuery;
-			foreach (DataRow dataRow in array)
+			DataRow[] goodsRows = QuoteCategoryManager.GetGoodsByQuery(QuoteCategoryManager.NominalExchangeCode);
+			int sort = 0;
+			foreach (DataRow dataRow in goodsRows)
 			{
 				XmlDataRow xmlDataRow = new XmlDataRow();
-				int.TryParse(dataRow["Sort"].ToString(), out result);
-				string text = dataRow["MarketCode"].ToString();
+				int.TryParse(dataRow["Sort"].ToString(), out sort);
+				string marketCode = dataRow["MarketCode"].ToString();
 				xmlDataRow.Add(new XmlFieldValue("ExchangeId", FieldValueType.Byte, QuoteCategoryManager.NominalExchangeCode));
-				xmlDataRow.Add(new XmlFieldValue("GoodsGroupId", FieldValueType.Byte, result.ToString()));
-				xmlDataRow.Add(new XmlFieldValue("GoodsCode", FieldValueType.String, text));
+				xmlDataRow.Add(new XmlFieldValue("GoodsGroupId", FieldValueType.Byte, sort.ToString()));
+				xmlDataRow.Add(new XmlFieldValue("GoodsCode", FieldValueType.String, marketCode));
 				xmlDataRow.Add(new XmlFieldValue("Type", FieldValueType.Byte, string.Empty + 'u'));
 				xmlDataRow.Add(new XmlFieldValue("DataLen", FieldValueType.Int32, QuoteCategoryManager.NominalExchangeCode));
 				xmlDataRow.Add(new XmlFieldValue("StartTime", FieldValueType.Int32, string.Empty));
