@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using DABase = Zalrilia.Apis.Data;
+using Zalrilia.Apis.Data;
 using Zalrilia.Apis.Communication;
-using MessageData = Zalrilia.Messages;
-using cons = Zalrilia.Diagnostics.AddinConsole;
-using recmsg = Zalrilia.Apis.Data.CommResponse;
+using Zalrilia.Messages;
+using Zalrilia.Diagnostics;
+using CommResponse = Zalrilia.Apis.Data.CommResponse;
 using Zalrilia.Apis.CommonControl;
-using Zalrilia.Apis;
 
 
 namespace Zalrilia.Apis.CommBiz
@@ -23,11 +22,11 @@ namespace Zalrilia.Apis.CommBiz
         /// <summary>
         /// 返回主页上新闻
         /// </summary>
-        private static recmsg.NewsResponseData UnpackRollingNews(MessageData.XmlDataSet pRs)
+        private static CommResponse.NewsResponseData UnpackRollingNews(XmlDataSet pRs)
         {
-            recmsg.NewsResponseData item = null;
+            CommResponse.NewsResponseData item = null;
 
-            System.Collections.ObjectModel.Collection<DABase.QuoteNewsLine> newsCollection = null;
+            Collection<QuoteNewsLine> newsCollection = null;
 
             DateTime mDate = DateTime.MinValue;
 
@@ -44,16 +43,16 @@ namespace Zalrilia.Apis.CommBiz
 
             if (pRs.Count > 0)
             {
-                newsCollection = new System.Collections.ObjectModel.Collection<DABase.QuoteNewsLine>();
+                newsCollection = new Collection<QuoteNewsLine>();
 
-                item = new recmsg.NewsResponseData(mDate, newsCollection);
+                item = new CommResponse.NewsResponseData(mDate, newsCollection);
                 item.Mark = Mark;
 
                 int kind = 0;
 
-                foreach (MessageData.XmlDataRow row in pRs[0])
+                foreach (XmlDataRow row in pRs[0])
                 {
-                    DABase.QuoteNewsLine newsLine;
+                    QuoteNewsLine newsLine;
                     try
                     {
                         newsLine = null;
@@ -61,7 +60,7 @@ namespace Zalrilia.Apis.CommBiz
                         if (!int.TryParse(row["id"].Value.ToString(), out id))
                             continue;
 
-                        newsLine = new DABase.QuoteNewsLine(id);
+                        newsLine = new QuoteNewsLine(id);
 
                         if (null != row)
                         {
@@ -93,7 +92,7 @@ namespace Zalrilia.Apis.CommBiz
                     }
                     catch
                     {
-                        cons.FileLog.Write("滚动新闻解析有错漏：" + row.ToString());
+                        AddinConsole.FileLog.Write("滚动新闻解析有错漏：" + row.ToString());
                     }
                 }
             }
@@ -105,49 +104,49 @@ namespace Zalrilia.Apis.CommBiz
         /// </summary>
         private static void ResponseNews(Communication.ResponseEventArgs e)
         {
-            string message = MessageData.MessageDataResolver.FromDatagram(e.Datagram);
-            MessageData.XmlDataSet pRs = MessageData.MessageDataResolver.ToXmlDataSet(message);
+            string message = MessageDataResolver.FromDatagram(e.Datagram);
+            XmlDataSet pRs = MessageDataResolver.ToXmlDataSet(message);
 
             // 解析报价新闻
-            DABase.QuoteNews item = UnpackNews(pRs);
+            QuoteNews item = UnpackNews(pRs);
             if (null != item)
             {
-                Response(null, new ResponseEventArgs(DABase.ServerType.Quote, e.FunctionCode, item));
+                Response(null, new ResponseEventArgs(ServerType.Quote, e.FunctionCode, item));
             }
         }
 
         /// <summary>
         /// 解析行情新闻
         /// </summary>
-        private static DABase.QuoteNews UnpackNews(MessageData.XmlDataSet pRs)
+        private static QuoteNews UnpackNews(XmlDataSet pRs)
         {
             if (null == pRs)
                 return null;
             if (!pRs.Primary.Contains("Exchange") || !pRs.Primary.Contains("SecCode"))
             {
-                cons.FileLog.Write("解析报价新闻出错:" + pRs.ToString());
+                AddinConsole.FileLog.Write("解析报价新闻出错:" + pRs.ToString());
                 return null;
             }
-            DABase.QuoteNews item = null;
+            QuoteNews item = null;
             string exchange = pRs.Primary["Exchange"].Value.ToString();
             string code = pRs.Primary["SecCode"].Value.ToString();
 
             if (string.IsNullOrEmpty(exchange) || string.IsNullOrEmpty(code))
             {
-                cons.FileLog.Write("解析报价新闻出错:交易所或分类代码为空");
+                AddinConsole.FileLog.Write("解析报价新闻出错:交易所或分类代码为空");
                 return null;
             }
 
             if (null != pRs && pRs.Count > 0)
             {
-                DABase.Goods goods = new DABase.Goods(exchange, code);
+                Goods goods = new Goods(exchange, code);
 
-                item = new DABase.QuoteNews(goods);
+                item = new QuoteNews(goods);
 
                 int kind = 0;
-                foreach (MessageData.XmlDataRow row in pRs[0])
+                foreach (XmlDataRow row in pRs[0])
                 {
-                    DABase.QuoteNewsLine newsLine;
+                    QuoteNewsLine newsLine;
                     try
                     {
                         newsLine = null;
@@ -155,7 +154,7 @@ namespace Zalrilia.Apis.CommBiz
                         if (!int.TryParse(row["id"].Value.ToString(), out id))
                             continue;
 
-                        newsLine = new DABase.QuoteNewsLine(id);
+                        newsLine = new QuoteNewsLine(id);
 
                         newsLine.Title = row["edittit"].Value.ToString();
                         if (int.TryParse(row["type"].Value.ToString(), out kind))
@@ -179,7 +178,7 @@ namespace Zalrilia.Apis.CommBiz
                     }
                     catch
                     {
-                        cons.FileLog.Write("解析报价新闻有错漏:" + row.ToString());
+                        AddinConsole.FileLog.Write("解析报价新闻有错漏:" + row.ToString());
                     }
                 }
             }
@@ -191,8 +190,8 @@ namespace Zalrilia.Apis.CommBiz
         /// </summary>
         private static void ResponseCache(Communication.ResponseEventArgs e)
         {
-            string message = MessageData.MessageDataResolver.FromDatagram(e.Datagram);
-            MessageData.XmlDataSet rs = MessageData.MessageDataResolver.ToXmlDataSet(message);
+            string message = MessageDataResolver.FromDatagram(e.Datagram);
+            XmlDataSet rs = MessageDataResolver.ToXmlDataSet(message);
 
             if (null == rs)
                 return;
@@ -203,24 +202,24 @@ namespace Zalrilia.Apis.CommBiz
             else if (rs.Primary.Contains("MDate"))
                 DateTimeHelper.TryParse(rs.Primary["MDate"].Value, out mDate);
 
-            recmsg.CacheResponseData responseItem = new recmsg.CacheResponseData(mDate);
+            CommResponse.CacheResponseData responseItem = new CommResponse.CacheResponseData(mDate);
 
             if (rs.Count > 0)
             {
-                foreach (MessageData.XmlDataRow row in rs[0])
+                foreach (XmlDataRow row in rs[0])
                 {
                     Dictionary<string, string> data = BuildCacheData(row);
                     responseItem.DataCollection.Add(data);
                 }
             }
 
-            Response(null, new ResponseEventArgs(DABase.ServerType.Quote, e.FunctionCode, responseItem));
+            Response(null, new ResponseEventArgs(ServerType.Quote, e.FunctionCode, responseItem));
         }
 
 
-        private static Dictionary<string, string> BuildCacheData(MessageData.XmlDataRow items)
+        private static Dictionary<string, string> BuildCacheData(XmlDataRow items)
         {
-            Dictionary<string, string> data = new Dictionary<string, string>(DABase.FormatHelper.StringEqualityComparer);
+            Dictionary<string, string> data = new Dictionary<string, string>(FormatHelper.StringEqualityComparer);
 
             int count = items.Count;
             for (int i = 0; i < count; i++)
@@ -241,8 +240,8 @@ namespace Zalrilia.Apis.CommBiz
         /// </summary>
         private static void ResponseRepeat(Communication.ResponseEventArgs e)
         {
-            string message = MessageData.MessageDataResolver.FromDatagram(e.Datagram);
-            MessageData.XmlDataSet rs = MessageData.MessageDataResolver.ToXmlDataSet(message);
+            string message = MessageDataResolver.FromDatagram(e.Datagram);
+            XmlDataSet rs = MessageDataResolver.ToXmlDataSet(message);
             if (null == rs)
             { 
                 return; 
@@ -250,17 +249,17 @@ namespace Zalrilia.Apis.CommBiz
 
             // 返回代码
             int code = 0;
-            recmsg.LogOnState state = recmsg.LogOnState.ConnectError;
+            CommResponse.LogOnState state = CommResponse.LogOnState.ConnectError;
 
             // 更新的服务器集合
-            System.Collections.ObjectModel.Collection<DABase.ServerInfo> newServerList = new System.Collections.ObjectModel.Collection<DABase.ServerInfo>();
+            Collection<ServerInfo> newServerList = new Collection<ServerInfo>();
 
             // 解析返回值
             if (rs.Primary.Contains("RetCode"))
                 int.TryParse(rs.Primary["RetCode"].Value.ToString(), out code);
 
             // 1 登陆行情成功 2行情清理中 0重连失败
-            state = (recmsg.LogOnState)code;
+            state = (CommResponse.LogOnState)code;
 
             // 解析行情服务器IP
             if (rs.Primary.Contains("Server"))
@@ -302,7 +301,7 @@ namespace Zalrilia.Apis.CommBiz
                             }
                         }
 
-                        DABase.ServerInfo serverInfo = new DABase.ServerInfo((DABase.ServerType)serverType, host, port, (DABase.ServerLevel)serverLevel);
+                        ServerInfo serverInfo = new ServerInfo((ServerType)serverType, host, port, (ServerLevel)serverLevel);
                         serverInfo.Name = serverName;
                         newServerList.Add(serverInfo);
                     }
@@ -310,7 +309,7 @@ namespace Zalrilia.Apis.CommBiz
             }
 
             //行情服务器验证码
-            if (state == recmsg.LogOnState.Succeed && rs.Primary.Contains("HqCheck"))
+            if (state == CommResponse.LogOnState.Succeed && rs.Primary.Contains("HqCheck"))
             {
                 if (rs.Primary.Contains("HqCheck"))
                 {
@@ -320,19 +319,19 @@ namespace Zalrilia.Apis.CommBiz
 
             /*更新地址成功后，重新连接*/
             {
-                Dictionary<int, System.Collections.Generic.List<DABase.ServerInfo>> requestServerTypePair = new Dictionary<int, System.Collections.Generic.List<DABase.ServerInfo>>();
+                Dictionary<int, List<ServerInfo>> requestServerTypePair = new Dictionary<int, List<ServerInfo>>();
                 {
                     /*将服务器信息添加到“(类型-(地址-端口))”表中*/
 
                     // 按类型把服务器地址分组
-                    foreach (DABase.ServerInfo serverItem in newServerList)
+                    foreach (ServerInfo serverItem in newServerList)
                     {
                         // 不合法的类型, 默认为0, 订阅行情时无效!
                         if ((int)serverItem.ServerType > 0 && (int)serverItem.ServerType < 9 || (int)serverItem.ServerType == 999)
                         {
                             if (!requestServerTypePair.ContainsKey((int)serverItem.ServerType))
                             {
-                                System.Collections.Generic.List<DABase.ServerInfo> serverInfoList = new System.Collections.Generic.List<DABase.ServerInfo>();
+                                List<ServerInfo> serverInfoList = new List<ServerInfo>();
                                 serverInfoList.Add(serverItem);
                                 requestServerTypePair.Add((int)serverItem.ServerType, serverInfoList);
                             }
@@ -344,7 +343,7 @@ namespace Zalrilia.Apis.CommBiz
                     }
 
                     // 把返回的连接重新生成Linker，替换原有连接
-                    foreach (KeyValuePair<int, System.Collections.Generic.List<DABase.ServerInfo>> kvpTypeServer in requestServerTypePair)
+                    foreach (KeyValuePair<int, List<ServerInfo>> kvpTypeServer in requestServerTypePair)
                     {
                         // 仅考虑替换已有连接
                         if (netlinkerList.ContainsKey(kvpTypeServer.Key) && netlinkerList[kvpTypeServer.Key].IsNeedReCreate)
@@ -366,7 +365,7 @@ namespace Zalrilia.Apis.CommBiz
                                 // 重新生成连接
                                 QuoteLinker linker = new QuoteLinker();
                                 linker.IsNeedReCreate = false;
-                                foreach (DABase.ServerInfo si in kvpTypeServer.Value)
+                                foreach (ServerInfo si in kvpTypeServer.Value)
                                 {
                                     linker.NetLinker.ServerList.Add(si);
                                 }
