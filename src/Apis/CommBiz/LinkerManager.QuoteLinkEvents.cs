@@ -33,21 +33,21 @@ namespace Zalrilia.Apis.CommBiz
                         case ClientNetState.Enabled:
                             SetLinkerStatus((int)e.ServerInfo.ServerType, "行情服务",
                                 e.ServerInfo.Address, e.ServerInfo.Port.ToString(), true);
-                            NetLinker netLinker1 = sender as NetLinker;
-                            if (netLinker1 == null || netLinker1.Id == 0)
+                            NetLinker enabledLinker = sender as NetLinker;
+                            if (enabledLinker == null || enabledLinker.Id == 0)
                                 break;
                             //发送请求 外盘汇率
                             XmlDataTable xmlDataTable
                                 = new XmlDataTable(Guid.NewGuid().ToString());
-                            netLinker1.RequestQuoteData((short)4, xmlDataTable);
+                            enabledLinker.RequestQuoteData(4, xmlDataTable);
                             if (LinkerManager.GetMainGoodsHandle != null)
                             {
                                 QuoteGoods mainGoods = LinkerManager.GetMainGoodsHandle();
-                                if (mainGoods != null && netLinker1.Id
+                                if (mainGoods != null && enabledLinker.Id
                                     == LinkerManager.GetServerIndex(
                                     mainGoods.ExchangeCode, mainGoods.Sort.ToString()))
                                 {
-                                    switch ((ServerType)netLinker1.Id)
+                                    switch ((ServerType)enabledLinker.Id)
                                     {
                                         case ServerType.QuoteServer1:
                                         case ServerType.QuoteServer2:
@@ -58,18 +58,18 @@ namespace Zalrilia.Apis.CommBiz
                                     }
                                 }
                             }
-                            if (netLinker1.Id == 999)
+                            if (enabledLinker.Id == 999)
                                 LinkerManager.RequestExchangeDate(e.ServerInfo.ServerType);
                             RemoveOutimeQuoteLinke((int)e.ServerInfo.ServerType);
                             break;
                         case ClientNetState.Disabled:
-                            NetLinker netLinker2 = sender as NetLinker;
-                            if (netLinker2 != null && netLinker2.Id != 0 && netLinker2.MaxLinkCount < netLinker2.TakeLinkCount && LinkerManager.AppLink != null && LinkerManager.AppLink.IsEnabled())
+                            NetLinker lostLinker = sender as NetLinker;
+                            if (lostLinker != null && lostLinker.Id != 0 && lostLinker.MaxLinkCount < lostLinker.TakeLinkCount && LinkerManager.AppLink != null && LinkerManager.AppLink.IsEnabled())
                             {
-                                netLinker2.IsNeedReCreate = true;
-                                QuoteLinker quoteLinker1 = LinkerManager.netlinkerList[netLinker2.Id];
-                                quoteLinker1.IsNeedReCreate = true;
-                                LinkerManager.AddOutimeQuoteLinke((int)quoteLinker1.ServerType,
+                                lostLinker.IsNeedReCreate = true;
+                                QuoteLinker quoteLinker = LinkerManager.netlinkerList[lostLinker.Id];
+                                quoteLinker.IsNeedReCreate = true;
+                                LinkerManager.AddOutimeQuoteLinke((int)quoteLinker.ServerType,
                                     e.ServerInfo.Address);
                                 NotifySendConnection();
                             }
@@ -160,8 +160,7 @@ namespace Zalrilia.Apis.CommBiz
             {
                 tikQuote.Time = ApplicationParamater.ServerTimeNow;//这里取一个时间 否则不显示行情
             }
-            DateTime dt = ApplicationParamater.ServerTimeNow;
-            tikQuote.LocalTime = dt;
+            tikQuote.LocalTime = ApplicationParamater.ServerTimeNow;
             AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.BuyPrice5, quote.Fields);
             AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.BuyPrice4, quote.Fields);
             AddQuoteTikToDataDecType(tikQuote, QuoteTikPart.BuyPrice3, quote.Fields);
@@ -221,38 +220,38 @@ namespace Zalrilia.Apis.CommBiz
         /// 整形和Long类型的数据增加到行情类中
         /// </summary>
         /// <param name="tik">行情类</param>
-        /// <param name="enumQP">推送映射xml节点项</param>
-        /// <param name="tikPart">推送协议</param>
-        private static void AddQuoteTikToDataLongType(TikQuote tik, QuoteTikPart enumQP, Dictionary<QuoteTikPart, object> tikPart)
+        /// <param name="part">推送映射xml节点项</param>
+        /// <param name="fields">推送协议</param>
+        private static void AddQuoteTikToDataLongType(TikQuote tik, QuoteTikPart part, Dictionary<QuoteTikPart, object> fields)
         {
-            if (!tikPart.ContainsKey(enumQP))
+            if (!fields.ContainsKey(part))
                 return;
 
             //和数据库字段对应
-            if (!string.IsNullOrEmpty(tikPart[enumQP].ToString()) && tikPart[enumQP].ToString() != "N/A")
+            if (!string.IsNullOrEmpty(fields[part].ToString()) && fields[part].ToString() != "N/A")
             {
-                long SendeData = 0;
-                long.TryParse(tikPart[enumQP].ToString(), out SendeData);
-                tik.Add(enumQP, SendeData);
+                long value = 0;
+                long.TryParse(fields[part].ToString(), out value);
+                tik.Add(part, value);
             }
         }
         /// <summary>
         /// 整形数据增加到行情类中
         /// </summary>
         /// <param name="tik">行情类</param>
-        /// <param name="enumQP">推送映射xml节点项</param>
-        /// <param name="tikPart">推送协议</param>
-        private static void AddQuoteTikToDataIntType(TikQuote tik, QuoteTikPart enumQP, Dictionary<QuoteTikPart, object> tikPart)
+        /// <param name="part">推送映射xml节点项</param>
+        /// <param name="fields">推送协议</param>
+        private static void AddQuoteTikToDataIntType(TikQuote tik, QuoteTikPart part, Dictionary<QuoteTikPart, object> fields)
         {
-            if (!tikPart.ContainsKey(enumQP))
+            if (!fields.ContainsKey(part))
                 return;
 
             //和数据库字段对应
-            if (!string.IsNullOrEmpty(tikPart[enumQP].ToString()) && tikPart[enumQP].ToString() != "N/A")
+            if (!string.IsNullOrEmpty(fields[part].ToString()) && fields[part].ToString() != "N/A")
             {
-                int SendeData = 0;
-                int.TryParse(tikPart[enumQP].ToString(), out SendeData);
-                tik.Add(enumQP, SendeData);
+                int value = 0;
+                int.TryParse(fields[part].ToString(), out value);
+                tik.Add(part, value);
             }
         }
 
@@ -260,19 +259,19 @@ namespace Zalrilia.Apis.CommBiz
         /// 浮点类型的数据增加到行情类中
         /// </summary>
         /// <param name="tik">行情类</param>
-        /// <param name="enumQP">推送映射xml节点项</param>
-        /// <param name="tikPart">推送协议</param>
-        private static void AddQuoteTikToDataDecType(TikQuote tik, QuoteTikPart enumQP, Dictionary<QuoteTikPart, object> tikPart)
+        /// <param name="part">推送映射xml节点项</param>
+        /// <param name="fields">推送协议</param>
+        private static void AddQuoteTikToDataDecType(TikQuote tik, QuoteTikPart part, Dictionary<QuoteTikPart, object> fields)
         {
-            if (!tikPart.ContainsKey(enumQP))
+            if (!fields.ContainsKey(part))
                 return;
 
             //和数据库字段对应
-            if (!string.IsNullOrEmpty(tikPart[enumQP].ToString()) && tikPart[enumQP].ToString() != "N/A")
+            if (!string.IsNullOrEmpty(fields[part].ToString()) && fields[part].ToString() != "N/A")
             {
-                decimal SendeData = new decimal();
-                decimal.TryParse(tikPart[enumQP].ToString(), out SendeData);
-                tik.Add(enumQP, SendeData);
+                decimal value = 0;
+                decimal.TryParse(fields[part].ToString(), out value);
+                tik.Add(part, value);
             }
         }
 
