@@ -66,7 +66,7 @@ namespace Zalrilia.Apis.CommBiz
                 };
 
             rows.Add(row);
-            linker.RequestQuoteData(6, rows);
+            linker.RequestQuoteData((short)ReqHisQuote.ReqHisOpenClose, rows);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace Zalrilia.Apis.CommBiz
                 ReqHisQuoteTik req = new ReqHisQuoteTik();
                 req.ExchangeId = reqQuotes.ElementAt(i).ExchangeCode;
                 req.GoodsCode = reqQuotes.ElementAt(i).GoodsCode;
-                req.Sort = string.Empty + (int)reqQuotes.ElementAt(i).Sort;
+                req.Sort = string.Empty + reqQuotes.ElementAt(i).Sort;
                 req.Type = typeName; //u开收市行情，w逐笔成交，a分价成交(成交汇总)
                 //a.服务器索引
                 int index = GetServerIndex(req.ExchangeId, req.Sort);
@@ -133,10 +133,10 @@ namespace Zalrilia.Apis.CommBiz
                 //b.如果往主中心所
                 if (reqQuotes.ElementAt(i).ExchangeCode == QuoteCategoryManager.NominalExchangeCode && index == 999 &&
                     reqQuotes.ElementAt(i).ExchangeCode != "250" &&
-                    !string.IsNullOrEmpty(((Goods) reqQuotes.ElementAt(i)).SectorCode) &&
-                    !string.IsNullOrEmpty(((Goods) reqQuotes.ElementAt(i)).RelevanceCode))
+                    !string.IsNullOrEmpty(reqQuotes.ElementAt(i).SectorCode) &&
+                    !string.IsNullOrEmpty(reqQuotes.ElementAt(i).RelevanceCode))
                 {
-                    req.ExchangeId = ((Goods) reqQuotes.ElementAt(i)).SectorCode;
+                    req.ExchangeId = reqQuotes.ElementAt(i).SectorCode;
                 }
                 AddAndSendRequest(index, pack.ReqHisQuoteTikToRow(req), ReqHisQuote.ReqHisQuoteTik, RequestIndexPari);
             }
@@ -161,7 +161,7 @@ namespace Zalrilia.Apis.CommBiz
             req.DataLen = length.ToString();
             req.ExchangeId = goods.ExchangeCode;
             req.GoodsCode = goods.GoodsCode;
-            req.Sort = string.Empty + (int)goods.Sort;
+            req.Sort = string.Empty + goods.Sort;
             req.Type = string.Empty + 'w';
             req.StartTime = GroupConfigManager.GetClearTime(goods).ToString("yyyy-MM-dd HH:mm:ss");
             //a.服务器索引
@@ -169,9 +169,9 @@ namespace Zalrilia.Apis.CommBiz
 
             //b.如果往主中心所
             if (goods.ExchangeCode == QuoteCategoryManager.NominalExchangeCode && index == 999 &&
-                goods.ExchangeCode != "250" && !string.IsNullOrEmpty(((Goods)goods).SectorCode) && !string.IsNullOrEmpty(((Goods)goods).RelevanceCode))
+                goods.ExchangeCode != "250" && !string.IsNullOrEmpty(goods.SectorCode) && !string.IsNullOrEmpty(goods.RelevanceCode))
             {
-                req.ExchangeId = ((Goods)goods).SectorCode;
+                req.ExchangeId = goods.SectorCode;
             }
             XmlDataTable rows = new XmlDataTable(Guid.NewGuid().ToString());
             ConverPack pack = new ConverPack();
@@ -194,7 +194,7 @@ namespace Zalrilia.Apis.CommBiz
             req.DataLen = length.ToString();
             req.ExchangeId = goods.ExchangeCode;
             req.GoodsCode = goods.GoodsCode;
-            req.Sort = string.Empty + (int)goods.Sort;
+            req.Sort = string.Empty + goods.Sort;
             req.Type = string.Empty + 'w';
             req.StartTime = (exchangtime.ToString("yyyy-MM-dd") + " " + GroupConfigManager.GetClearTime(goods).ToString("HH:mm:ss"));
             req.EndTime = (exchangtime.AddDays(1).ToString("yyyy-MM-dd") + " " + GroupConfigManager.GetClearTime(goods).ToString("HH:mm:ss"));
@@ -203,9 +203,9 @@ namespace Zalrilia.Apis.CommBiz
 
             //b.如果往主中心所
             if (goods.ExchangeCode == QuoteCategoryManager.NominalExchangeCode && index == 999 &&
-                goods.ExchangeCode != "250" && !string.IsNullOrEmpty(((Goods)goods).SectorCode) && !string.IsNullOrEmpty(((Goods)goods).RelevanceCode))
+                goods.ExchangeCode != "250" && !string.IsNullOrEmpty(goods.SectorCode) && !string.IsNullOrEmpty(goods.RelevanceCode))
             {
-                req.ExchangeId = ((Goods)goods).SectorCode;
+                req.ExchangeId = goods.SectorCode;
             }
             XmlDataTable rows = new XmlDataTable(Guid.NewGuid().ToString());
             ConverPack pack = new ConverPack();
@@ -228,7 +228,7 @@ namespace Zalrilia.Apis.CommBiz
             req.DataLen = length.ToString();
             req.ExchangeId = goods.ExchangeCode;
             req.GoodsCode = goods.GoodsCode;
-            req.Sort = string.Empty + (int)goods.Sort;
+            req.Sort = string.Empty + goods.Sort;
             req.Type = string.Empty + 'a';
             req.StartTime = GroupConfigManager.GetClearTime(goods).ToString("yyyy-MM-dd HH:mm:ss");
             //a.服务器索引
@@ -236,9 +236,9 @@ namespace Zalrilia.Apis.CommBiz
 
             //b.如果往主中心所
             if (goods.ExchangeCode == QuoteCategoryManager.NominalExchangeCode && index == 999 &&
-                goods.ExchangeCode != "250" && !string.IsNullOrEmpty(((Goods)goods).SectorCode) && !string.IsNullOrEmpty(((Goods)goods).RelevanceCode))
+                goods.ExchangeCode != "250" && !string.IsNullOrEmpty(goods.SectorCode) && !string.IsNullOrEmpty(goods.RelevanceCode))
             {
-                req.ExchangeId = ((Goods)goods).SectorCode;
+                req.ExchangeId = goods.SectorCode;
             }
             XmlDataTable rows = new XmlDataTable(Guid.NewGuid().ToString());
             ConverPack pack = new ConverPack();
@@ -266,7 +266,7 @@ namespace Zalrilia.Apis.CommBiz
                 req.DataLen = "0";
                 req.ExchangeId = goods.ExchangeCode;
                 req.GoodsCode = goods.GoodsCode;
-                req.Sort = string.Empty + (int)goods.Sort;
+                req.Sort = string.Empty + goods.Sort;
                 req.Type = string.Empty + 'x';
                 req.StartTime = goods.Config.TradeDate.ToString("yyyy/MM/dd") + " " +
                                      GroupConfigManager.GetClearTime(goods).ToString("HH:mm:ss");
@@ -313,7 +313,7 @@ namespace Zalrilia.Apis.CommBiz
             req.DataLen = length.ToString();
             req.ExchangeId = goods.ExchangeCode;
             req.GoodsCode = goods.GoodsCode;
-            req.Sort = string.Empty + (int)goods.Sort;
+            req.Sort = string.Empty + goods.Sort;
             req.Type = string.Empty + 'a';
             req.StartTime = (exchangtime.ToString("yyyy/MM/dd") + " " + GroupConfigManager.GetClearTime(goods).ToString("HH:mm:ss"));
             req.EndTime = (exchangtime.AddDays(1).ToString("yyyy/MM/dd") + " " + GroupConfigManager.GetClearTime(goods).ToString("HH:mm:ss"));
@@ -322,9 +322,9 @@ namespace Zalrilia.Apis.CommBiz
 
             //b.如果往主中心所
             if (goods.ExchangeCode == QuoteCategoryManager.NominalExchangeCode && index == 999 &&
-                goods.ExchangeCode != "250" && !string.IsNullOrEmpty(((Goods)goods).SectorCode) && !string.IsNullOrEmpty(((Goods)goods).RelevanceCode))
+                goods.ExchangeCode != "250" && !string.IsNullOrEmpty(goods.SectorCode) && !string.IsNullOrEmpty(goods.RelevanceCode))
             {
-                req.ExchangeId = ((Goods)goods).SectorCode;
+                req.ExchangeId = goods.SectorCode;
             }
             XmlDataTable rows = new XmlDataTable(Guid.NewGuid().ToString());
             ConverPack pack = new ConverPack();
@@ -418,9 +418,9 @@ namespace Zalrilia.Apis.CommBiz
             if (hisArgs.ExchangeCode == QuoteCategoryManager.NominalExchangeCode && connectIndex == 999 && hisArgs.ExchangeCode != "250")
             {
                 QuoteGoods commondity = QuoteCategoryManager.FindGoods(hisArgs.ExchangeCode, hisArgs.WareCode);
-                if (commondity != null && !string.IsNullOrEmpty(((Goods)commondity).SectorCode) && !string.IsNullOrEmpty(((Goods)commondity).RelevanceCode))
+                if (commondity != null && !string.IsNullOrEmpty(commondity.SectorCode) && !string.IsNullOrEmpty(commondity.RelevanceCode))
                 {
-                    hisArgs.ExchangeCode = ((Goods)commondity).SectorCode;
+                    hisArgs.ExchangeCode = commondity.SectorCode;
                 }
             }
             if (linker != null)
@@ -502,22 +502,22 @@ namespace Zalrilia.Apis.CommBiz
             if (string.IsNullOrEmpty(sort))
                 sort = "0";
             string section = "," + PremissionHelper.QuotePremission;
-            string ttt = "";
+            string key = "";
             bool bSortnull = false;
             if (string.IsNullOrEmpty(sort) || sort == "0")
             {
-                ttt = "," + exchange + "_";
+                key = "," + exchange + "_";
                 bSortnull = true;
             }
             else
-                ttt = "," + exchange + "_" + sort + "_";
+                key = "," + exchange + "_" + sort + "_";
 
-            int iS = section.IndexOf(ttt);
+            int iS = section.IndexOf(key);
             if (iS < 0 && sort != "0")
             {
-                ttt = "," + exchange + "_";
+                key = "," + exchange + "_";
                 bSortnull = true;
-                iS = section.IndexOf(ttt);
+                iS = section.IndexOf(key);
             }
             //权限中没有该交易所
             if (iS < 0)
@@ -525,24 +525,24 @@ namespace Zalrilia.Apis.CommBiz
             int iE = section.IndexOf("_", iS + 1);
             if (bSortnull)
             {
-                iS = section.IndexOf("_", iS + ttt.Length);
+                iS = section.IndexOf("_", iS + key.Length);
                 iE = section.IndexOf("_", iS + 1);
             }
             else
             {
-                iS = section.IndexOf(ttt);
-                iE = section.IndexOf("_", iS + ttt.Length);
+                iS = section.IndexOf(key);
+                iE = section.IndexOf("_", iS + key.Length);
             }
-            string hihi = null;
+            string indexText = null;
             if (bSortnull)
             {
-                hihi = section.Substring(iS + 1, iE - iS - 1);
+                indexText = section.Substring(iS + 1, iE - iS - 1);
             }
             else
             {
-                hihi = section.Substring(iS + ttt.Length, iE - iS - ttt.Length);
+                indexText = section.Substring(iS + key.Length, iE - iS - key.Length);
             }
-            int.TryParse(hihi, out index);
+            int.TryParse(indexText, out index);
 
             return index;
         }
@@ -552,15 +552,15 @@ namespace Zalrilia.Apis.CommBiz
             QuoteGoods commondity = QuoteCategoryManager.FindGoods(hisArgs.ExchangeCode, hisArgs.WareCode);
             int sort = 0;
             if (commondity != null)
-                sort = (int)((Goods)commondity).Sort;
+                sort = commondity.Sort;
             ConverPack pack = new ConverPack();
-            AppLink.RequestData(3027, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestXXDL), new object[] { "3027", hisArgs.ExchangeCode, hisArgs.WareCode, hisArgs.StartTime, hisArgs.EndTime, sort.ToString() }), PrimaryFunction.ResData);
+            AppLink.RequestData((int)AppFunction.InformationMine, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestXXDL), new object[] { EnumTypeToString.GetStringAppFunctionCode(AppFunction.InformationMine), hisArgs.ExchangeCode, hisArgs.WareCode, hisArgs.StartTime, hisArgs.EndTime, sort.ToString() }), PrimaryFunction.ResData);
             if (hisArgs.ExchangeCode == "81"
                 || hisArgs.ExchangeCode == "17"
                 || hisArgs.ExchangeCode == "18")
             {
-                AppLink.RequestData(3028, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestXXDL), new object[] { "3028", hisArgs.ExchangeCode, hisArgs.WareCode, hisArgs.StartTime, hisArgs.EndTime, sort.ToString() }), PrimaryFunction.ResData);
-                AppLink.RequestData(4041, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestXXDL), new object[] { "4041", hisArgs.ExchangeCode, hisArgs.WareCode, hisArgs.StartTime, hisArgs.EndTime, sort.ToString() }), PrimaryFunction.ResData);
+                AppLink.RequestData((int)AppFunction.InformationMineSimply, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestXXDL), new object[] { EnumTypeToString.GetStringAppFunctionCode(AppFunction.InformationMineSimply), hisArgs.ExchangeCode, hisArgs.WareCode, hisArgs.StartTime, hisArgs.EndTime, sort.ToString() }), PrimaryFunction.ResData);
+                AppLink.RequestData((int)AppFunction.InformationMineReright, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestXXDL), new object[] { EnumTypeToString.GetStringAppFunctionCode(AppFunction.InformationMineReright), hisArgs.ExchangeCode, hisArgs.WareCode, hisArgs.StartTime, hisArgs.EndTime, sort.ToString() }), PrimaryFunction.ResData);
             }
         }
 
@@ -571,9 +571,9 @@ namespace Zalrilia.Apis.CommBiz
         public static void RequestConditionIndex(string time)
         {
             ConverPack pack = new ConverPack();
-            AppLink.RequestData(4024, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestCacheData), new object[] { EnumTypeToString.GetStringAppFunctionCode(AppFunction.FactorList), time }),
+            AppLink.RequestData((int)AppFunction.FactorList, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestCacheData), new object[] { EnumTypeToString.GetStringAppFunctionCode(AppFunction.FactorList), time }),
                 PrimaryFunction.ResData);
-            AppLink.RequestData(4040, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestOnlyFunCode), new object[] { EnumTypeToString.GetStringAppFunctionCode(AppFunction.FactorOption) }), PrimaryFunction.ResData);
+            AppLink.RequestData((int)AppFunction.FactorOption, pack.BuildXmlDataSet(CreatePack.CreateRequestPack(PackType.RequestOnlyFunCode), new object[] { EnumTypeToString.GetStringAppFunctionCode(AppFunction.FactorOption) }), PrimaryFunction.ResData);
         }
     }
 }
