@@ -65,16 +65,16 @@ namespace Zalrilia.Apis.CommBiz
                                 tradeDate = ApplicationParamater.BasicDateTime.AddSeconds(lDate);
                             }
 
-                            int ist = 0;
-                            if (!int.TryParse(strGoodsType, out ist))
+                            int itype = 0;
+                            if (!int.TryParse(strGoodsType, out itype))
                             {
-                                ist = 0;
+                                itype = 0;
                             }
 
                             AddinConsole.FileLog.Write("接收来自" + netLinker.Id + "号行情服务的交易日数据:" + QuoteExCode + " " + strGoodsType + " Mark:" + tradeDate.ToShortDateString());
 
                             GoodsGroupConfig config = null;
-                            GoodsType gType = (GoodsType)ist;
+                            GoodsType gType = (GoodsType)itype;
                             if (gType == GoodsType.交易所)
                             {
                                 int cnt = UpdateGroupConfigByExchangeDate(QuoteExCode, tradeDate);
@@ -377,7 +377,7 @@ namespace Zalrilia.Apis.CommBiz
             int count = e.GoodsInfoReckon.Count;
             for (int i = 0; i < count; i++)
             {
-                Zalrilia.Apis.Data.GoodInfoReckon goodsInfo = new GoodInfoReckon();
+                GoodInfoReckon goodsInfo = new GoodInfoReckon();
                 if (e.GoodsInfoReckon.GetGoodsInfo(i, ref goodsInfo))
                 {
                     if (goodsInfo.ExchangeCode > 0)
@@ -437,7 +437,7 @@ namespace Zalrilia.Apis.CommBiz
             string tradeDate = string.Empty;
             for (int i = 0; i < e.Content.Count; i++)
             {
-                Zalrilia.Apis.Data.GoodInfo goodsInfo = new GoodInfo();
+                GoodInfo goodsInfo = new GoodInfo();
                 if (e.Content.GetGoodsInfo(i, ref goodsInfo))
                 {
                     if (goodsInfo.ExchangeCode > 0)
@@ -491,7 +491,7 @@ namespace Zalrilia.Apis.CommBiz
                             QuoteGoods goods = QuoteCategoryManager.VisibleGoods[j];
 
                             if ((goods.ExchangeCode == exCode && goods.GoodsCode == tradeDate)
-                                || (goods.ExchangeCode == exCode && (int)goods.Sort == sort)
+                                || (goods.ExchangeCode == exCode && goods.Sort == sort)
                                 || (goods.ExchangeCode == exCode && string.IsNullOrEmpty(tradeDate) && sort == 0))//交易所休市
                             {
                                 if (message == QuoteControlMessage.封市)
