@@ -111,12 +111,12 @@ namespace Zalrilia.Apis.CommBiz
 
                 foreach (string hq in hqs)
                 {
-                    string[] _hq = hq.Split('_'); //截取分项
-                    if (_hq.Length == 5)
+                    string[] parts = hq.Split('_'); //截取分项
+                    if (parts.Length == 5)
                     {
-                        if (_hq[3] == "1")
+                        if (parts[3] == "1")
                         {
-                            ExpStr += "(Exchange='" + _hq[0] + "' And Sort='" + _hq[1] + "') Or ";
+                            ExpStr += "(Exchange='" + parts[0] + "' And Sort='" + parts[1] + "') Or ";
                         }
                     }
                 }
@@ -238,7 +238,6 @@ namespace Zalrilia.Apis.CommBiz
                             url = null;
                         }
                         ApplicationParamater.InformationRoot = url;
-                        string sTxt = info.Address + "：" + info.Port.ToString();
                         SetLinkerStatus((int)info.ServerType, "资讯服务", info.Address, info.Port.ToString(), true);
 
                     }
@@ -251,7 +250,6 @@ namespace Zalrilia.Apis.CommBiz
                             if (Uri.TryCreate(Uri.UriSchemeHttp + Uri.SchemeDelimiter + info.Address + ":" + info.Port.ToString() + "/", UriKind.Absolute, out url))
                             {
                                 ApplicationParamater.PassWordService = url;
-                                string sTxt = info.Address + "：" + info.Port.ToString();
                                 SetLinkerStatus((int)info.ServerType, "密码修改服务", info.Address, info.Port.ToString(), true);
                             }
                             else
@@ -283,7 +281,6 @@ namespace Zalrilia.Apis.CommBiz
 
                         ApplicationParamater.MyInfromationRoot = url;
 
-                        string sTxt = info.Address + ":" + info.Port.ToString();
                         SetLinkerStatus((int)info.ServerType, "我的资讯服务", info.Address, info.Port.ToString(), true);
                     }
 
@@ -299,7 +296,6 @@ namespace Zalrilia.Apis.CommBiz
 
                         ApplicationParamater.NewsAddressRoot = url;
 
-                        string sTxt = info.Address + "：" + info.Port.ToString();
                         SetLinkerStatus((int)info.ServerType, "综合新闻服务", info.Address, info.Port.ToString(), true);
                     }
 
@@ -591,11 +587,11 @@ namespace Zalrilia.Apis.CommBiz
 
 
         //应用服务器
-        private static void WriteApplicationServerList(Collection<ServerInfo> m_servers)
+        private static void WriteApplicationServerList(Collection<ServerInfo> servers)
         {
             //先清空历史服务器
             ApplicationParamater.ServerList.Clear();
-            foreach (ServerInfo serverinfo in m_servers)
+            foreach (ServerInfo serverinfo in servers)
             {
                 if (serverinfo.ServerType == ServerType.Application)
                 {
