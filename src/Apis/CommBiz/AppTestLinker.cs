@@ -38,7 +38,7 @@ namespace Zalrilia.Apis.CommBiz
         {
             try
             {
-                if ((int)Tag2 != lFunCode||(object)pRs==null)
+                if ((int)Tag2 != lFunCode||pRs==null)
                 {
                     return;
                 }

@@ -363,7 +363,7 @@ namespace Zalrilia.Apis.CommBiz
             AppLink = new AppLinker();
             foreach (ServerInfo ser in appserverlist)
             {
-                if ((int)ser.ServerType == 0)
+                if (ser.ServerType == ServerType.Application)
                 {
                     AppLink.Netlinker.ServerList.Add(ser); 
                 }
@@ -495,7 +495,7 @@ namespace Zalrilia.Apis.CommBiz
             {
                 thred = new Thread(() =>
                 {
-                    int speed = TcpLink.TestSpeed(serverinfo.Address,(int) serverinfo.Port,
+                    int speed = TcpLink.TestSpeed(serverinfo.Address, serverinfo.Port,
                         ApplicationParamater.ServerList.Proxy);
                     FileLog.Write("address:" + (int)serverinfo.ServerType+" "+serverinfo.Address + ":" + serverinfo.Port.ToString() + "的连接速度为：" + speed.ToString());
                     lock (sts)
