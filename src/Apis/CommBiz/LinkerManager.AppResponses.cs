@@ -373,15 +373,15 @@ namespace Zalrilia.Apis.CommBiz
                 {
                     System.Xml.XmlNode rowNode      = xmlDoc.CreateElement("Row");
                     translation.AppendChild(rowNode);
-                    System.Xml.XmlAttribute Attr    = xmlDoc.CreateAttribute("ID");
-                    Attr.Value                      = (id++).ToString();
-                    rowNode.Attributes.Append(Attr);
+                    System.Xml.XmlAttribute idAttr  = xmlDoc.CreateAttribute("ID");
+                    idAttr.Value                    = (id++).ToString();
+                    rowNode.Attributes.Append(idAttr);
 
                     foreach (XmlFieldValue fieldValue in row)
                     {
-                        System.Xml.XmlNode Columns      = xmlDoc.CreateElement("Code");
-                        Columns.InnerText = fieldValue.Key + " " + GetUnicodeString(fieldValue.Value.ToString());
-                        rowNode.AppendChild(Columns);
+                        System.Xml.XmlNode codeNode     = xmlDoc.CreateElement("Code");
+                        codeNode.InnerText = fieldValue.Key + " " + GetUnicodeString(fieldValue.Value.ToString());
+                        rowNode.AppendChild(codeNode);
                     }
                 }
                 Response(null, new ResponseEventArgs(ServerType.App, e.FunctionCode, xmlDoc));
