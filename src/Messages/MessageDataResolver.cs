@@ -16,7 +16,7 @@ namespace Zalrilia.Messages
         /// </summary>
         public static string FromDatagram(Datagram datagram)
         {
-            if ((object)datagram == null)
+            if (datagram == null)
             {
                 return null;
             }

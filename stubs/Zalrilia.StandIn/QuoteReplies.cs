@@ -50,7 +50,7 @@ namespace Zalrilia.StandIn
                         break;
                 }
             }
-            replies.RemoveAll(r => (object)r == null);
+            replies.RemoveAll(r => r == null);
             Log(c, "request " + d.Tag2 + ", " + rows.Count + " rows -> " + replies.Count + " replies");
             foreach (Datagram reply in replies)
             {
@@ -103,7 +103,7 @@ namespace Zalrilia.StandIn
                 return false;
             }
             Log(c, "check code accepted, serving " + string.Join(",", c.Exchanges));
-            if ((object)goods != null)
+            if (goods != null)
             {
                 c.Send(goods);
                 Log(c, "pushed the trade exchange's goods");

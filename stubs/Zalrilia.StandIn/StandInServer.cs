@@ -197,7 +197,7 @@ namespace Zalrilia.StandIn
                 while (true)
                 {
                     Datagram d = Datagram.Read(c.Stream);
-                    if ((object)d == null)
+                    if (d == null)
                     {
                         break;
                     }

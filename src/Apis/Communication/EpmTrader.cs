@@ -56,7 +56,7 @@ namespace Zalrilia.Apis.Communication
         /// </summary>
         internal void Connected(TcpLink link)
         {
-            if (m_isLoginValid && (object)m_logOn != null)
+            if (m_isLoginValid && m_logOn != null)
             {
                 link.Send(m_logOn);
             }

@@ -286,7 +286,7 @@ namespace Zalrilia.Apis.Communication
 
         private void LinkStateMsg(TcpLink link, Datagram datagram)
         {
-            if ((object)datagram != null)
+            if (datagram != null)
             {
                 Dispatch(datagram);
                 return;
@@ -348,7 +348,7 @@ namespace Zalrilia.Apis.Communication
         public void SetNewPassWord()
         {
             m_password = m_newPassword;
-            if ((object)m_epmTrader.LogOn != null)
+            if (m_epmTrader.LogOn != null)
             {
                 m_epmTrader.LogOn = MakeLogOn();
             }

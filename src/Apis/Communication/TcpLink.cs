@@ -109,7 +109,7 @@ namespace Zalrilia.Apis.Communication
         public bool Send(Datagram datagram)
         {
             NetworkStream stream = m_stream;
-            if (stream == null || (object)datagram == null)
+            if (stream == null || datagram == null)
             {
                 return false;
             }
