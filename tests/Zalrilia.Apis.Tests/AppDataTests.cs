@@ -12,7 +12,7 @@ using Zalrilia.Apis.Communication;
 namespace Zalrilia.Apis.Tests
 {
     /// <summary>
-    /// J5 cached lists, J6 news and extended data, J7 chart information, J8 financial factors.
+    /// Cached lists, news and extended data, chart information, financial factors.
     /// </summary>
     public class AppDataTests
     {

@@ -16,7 +16,7 @@ using CommBizResponse = Zalrilia.Apis.CommBiz.ResponseEventArgs;
 namespace Zalrilia.Apis.Tests
 {
     /// <summary>
-    /// J1 log-on, J2 password, J3 temporary link, J13 speed tests, J14 connection upkeep.
+    /// Log-on, password, temporary link, speed tests, connection upkeep.
     /// </summary>
     public class AppLinkTests
     {

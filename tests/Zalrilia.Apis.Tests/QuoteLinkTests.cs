@@ -22,7 +22,7 @@ using CommBizResponse = Zalrilia.Apis.CommBiz.ResponseEventArgs;
 namespace Zalrilia.Apis.Tests
 {
     /// <summary>
-    /// J4 ticks, J9 history, J10 trading calendar, J11 control signals, J12 the trade-quote goods list.
+    /// Ticks, history, trading calendar, control signals, the trade-quote goods list.
     /// </summary>
     public class QuoteLinkTests
     {
